@@ -1,0 +1,10 @@
+using ModFramework.PluginSystem;
+
+internal static class HarmonyHook
+{
+    internal static void Initialize()
+    {
+        ModFramework.PluginSystem.PluginManager.Init();
+    }
+
+}
