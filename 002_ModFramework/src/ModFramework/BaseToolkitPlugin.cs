@@ -7,21 +7,26 @@ using System.Xml.Serialization;
 using HarmonyLib;
 using LSFrameworkUI.Annotations;
 using ModFramework.PluginSystem;
+using AddonFramework;
+using AddonFramework.AddonSystem;
+using RunHook = AddonFramework.AddonSystem.RunHook;
 using Sentry;
 
 namespace ModFramework
 {
   [PublicAPI]
   [MeansImplicitUse]
-  public abstract class BaseToolkitPlugin : IToolkitPlugin
+  public abstract class BaseToolkitPlugin : IToolkitPlugin, IToolkitAddon
   {
     private Assembly pluginAssembly;
 
     public string PluginId { get; }
 
+    public string AddonId => PluginId;
+
     public string FileName { get; private set; }
     
-    protected PluginLogger logger;
+    protected AddonLogger logger;
 
     private Harmony HarmonyInstance { get; }
     public string ConfigFilePath { get; private set; }
@@ -138,7 +143,7 @@ namespace ModFramework
     {
       PluginId = id;
       FileName = "";
-      logger = new PluginLogger(PluginId);
+      logger = new AddonLogger(PluginId);
       HarmonyInstance = new Harmony(PluginId);
     }
   }

@@ -1,10 +1,10 @@
-using ModFramework.PluginSystem;
+using AddonFramework.AddonSystem;
 
 internal static class HarmonyHook
 {
     internal static void Initialize()
     {
-        ModFramework.PluginSystem.PluginManager.Init();
+        AddonManager.Init();
     }
 
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Reflection;
-using ModFramework.PluginSystem;
+using AddonFramework.AddonSystem;
 using MonoMod.Core;
 
 namespace ModFramework
@@ -20,7 +20,7 @@ namespace ModFramework
       if(skipMg == "1" || skipMg?.ToLower() == "true")
         return;
       
-      PluginManager.Init();
+      AddonManager.Init();
     }
 
     public static void InitializeModule()

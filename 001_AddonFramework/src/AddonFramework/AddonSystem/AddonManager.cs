@@ -197,6 +197,8 @@ public static class AddonManager
 
     public static void Init()
     {
+        AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolve;
+
         // Create folders if they don't already exist
         Directory.CreateDirectory(ConfigDirectory);
         Directory.CreateDirectory(AddonsDirectory);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace ModFramework.Extensions
+namespace AddonFramework.Extensions
 {
     public static class EnumerableExtensions
     {

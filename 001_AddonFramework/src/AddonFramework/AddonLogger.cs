@@ -3,13 +3,13 @@ using System.Diagnostics;
 using HarmonyLib;
 using Sentry;
 
-namespace ModFramework
+namespace AddonFramework
 {
-  public class PluginLogger
+  public class AddonLogger
   {
     public static LogChannel ChannelFilter;
 
-    public PluginLogger(string id)
+    public AddonLogger(string id)
       => LoggerId = id;
 
     private string LoggerId { get; }

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace ModFramework.PluginSystem
+namespace AddonFramework.AddonSystem
 {
   /// <summary>
   /// File that represents the toolkit settings (deserialized)
   /// </summary>
   [Serializable]
-  public class ModFrameworkSettings
+  public class AddonFrameworkSettings
   {
     /// <summary>
     /// Path for the harmony log
@@ -16,31 +16,31 @@ namespace ModFramework.PluginSystem
     [XmlElement(ElementName = "LogPath")]
     public string HarmonyLogDirectoryFilePath { get; set; }
     /// <summary>
-    /// Plugins present within this file that are supposed to be loaded.
+    /// Addons present within this file that are supposed to be loaded.
     /// </summary>
-    [XmlArray("Plugins")]
-    [XmlArrayItem("Plugin")]
-    public List<ModActivationEntry> Plugins { get; set; }
+    [XmlArray("Addons")]
+    [XmlArrayItem("Addon")]
+    public List<AddonActivationEntry> Addons { get; set; }
 
-    public ModFrameworkSettings()
+    public AddonFrameworkSettings()
     {
-      Plugins = new List<ModActivationEntry>();
+      Addons = new List<AddonActivationEntry>();
       HarmonyLogDirectoryFilePath = "";
     }
 
     [Serializable]
-    public class ModActivationEntry
+    public class AddonActivationEntry
     {
       [XmlAttribute] public bool Enabled { get; set; } = true;
 
-      public ModActivationEntry() {}
+      public AddonActivationEntry() {}
 
       [XmlAttribute]
       public string? Id { get; set; }
 
-      public ModActivationEntry(IToolkitPlugin plugin) : this()
+      public AddonActivationEntry(IToolkitAddon addon) : this()
       {
-        Id = plugin.PluginId;
+        Id = addon.AddonId;
       }
     }
   }

@@ -1,0 +1,34 @@
+// Stand-in for the toolkit: LSFrameworkUI's copy of the code annotations.
+using System;
+
+namespace LSFrameworkUI.Annotations
+{
+    [Flags]
+    public enum ImplicitUseTargetFlags
+    {
+        Default = 1,
+        Itself = 1,
+        Members = 2,
+        WithInheritors = 4,
+        WithMembers = Itself | Members,
+    }
+
+    [AttributeUsage(AttributeTargets.All, Inherited = false)]
+    public sealed class PublicAPIAttribute : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.GenericParameter)]
+    public sealed class MeansImplicitUseAttribute : Attribute
+    {
+        public MeansImplicitUseAttribute(ImplicitUseTargetFlags targetFlags = ImplicitUseTargetFlags.Default) => TargetFlags = targetFlags;
+
+        public ImplicitUseTargetFlags TargetFlags { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class UsedImplicitlyAttribute : Attribute
+    {
+        public UsedImplicitlyAttribute(ImplicitUseTargetFlags targetFlags = ImplicitUseTargetFlags.Default) => TargetFlags = targetFlags;
+
+        public ImplicitUseTargetFlags TargetFlags { get; }
+    }
+}
