@@ -1,6 +1,5 @@
 using HarmonyLib;
 using JeremyAnsel.DirectX.Dxgi;
-using Microsoft.Web.WebView2.Core;
 using Sentry;
 using System;
 using System.CodeDom;

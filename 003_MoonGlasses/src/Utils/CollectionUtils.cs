@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using LSCSharpCore.Extensions;
-using Xceed.Wpf.Toolkit;
 
 namespace MoonGlasses.Utils
 {

@@ -86,6 +86,15 @@ namespace MoonGlasses.Patches
         }
     }
 
+    [RunHook("PostInitPlugins_3")]
+    public class EnableReloadLevelHotPatch
+    {
+        static void Run()
+        {
+            MacrosHelper.GetService<PluginService>().AddPlugin(ReloadLevelHotPatch.Instance);
+        }
+    }
+
     public class ReloadLevelHotPatch : PluginBase
     {
         public static ReloadLevelHotPatch Instance = new();

@@ -2,7 +2,6 @@ using EoCPlugin;
 using HarmonyLib;
 using LSFramework.Common;
 using LSFrameworkPlugin;
-using MoonGlasses.Monogame.EditorHelper;
 using SystemWinFormsTimer = System.Windows.Forms.Timer;
 using System;
 using System.Reflection;

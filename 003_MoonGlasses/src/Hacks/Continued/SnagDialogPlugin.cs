@@ -2,7 +2,6 @@ using AddonFramework;
 using EoCPlugin;
 using HarmonyLib;
 using LocaService;
-using LSCD3D11;
 using LSDialogPlugin;
 using LSFramework.Common;
 using System;

@@ -3,7 +3,6 @@ using EoCPlugin;
 using HarmonyLib;
 using LSFramework.Common;
 using LSFrameworkPlugin;
-using MoonGlasses.Monogame.EditorHelper;
 using MoonGlasses.Snag;
 using SystemWinFormsTimer = System.Windows.Forms.Timer;
 using System;

@@ -1,8 +1,4 @@
 using AddonFramework;
-using AddonFramework.Events;
-using AddonFramework.GlassesEvents;
-using AddonFramework.GlassesEvents.AppEvents;
-using AddonFramework.GlassesEvents.InputEvents;
 using LSCSharpCore;
 using LSCSharpCore.REPR.Ext;
 using LSCSharpCore.REPR.Containers;

@@ -1,15 +1,8 @@
 using AddonFramework;
-using AddonFramework.Events;
-using AddonFramework.GlassesEvents;
-using AddonFramework.GlassesEvents.AppEvents;
-using AddonFramework.GlassesEvents.InputEvents;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
-using LSInputState;
-using MoonGlasses.Database.Types;
 using LSCSharpCore;
 using LSCSharpCore.REPR.Ext;
-using LSSceneGraphPlugin;
 using System.Numerics;
 using LSCSharpCore.REPR.Containers;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using AudioUtils;
 
 namespace MoonGlasses.Utils;
 
@@ -40,7 +41,7 @@ public static class WemUtils
             throw new FormatException("Invalid WEM file: Missing 'WAVE' format.");
         }
 
-        WEMHeader header = default;
+        WEMHeader header = new();
 
         while (reader.BaseStream.Position < reader.BaseStream.Length)
         {

@@ -13,7 +13,7 @@ namespace MoonGlasses.Patches.MainUI
         [HarmonyPatch("InitializeComponent")]
         private static void InitializeComponentPostfix(AnimationPropertyPanel __instance)
         {
-            WinformsDarkMode.InitializeSmartPropertyGridColors(__instance.propertyGrid1);
+            WinformsDarkMode.InitializeSmartPropertyGridColors(__instance.propertyGrid1());
         }
     }
 }

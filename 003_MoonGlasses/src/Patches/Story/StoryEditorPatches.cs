@@ -181,7 +181,7 @@ namespace MoonGlasses.Patches.Story
 
         private static void DoBuild(EBuildType buildType)
         {
-            Snag.Snag_StoryEditorBackend.StoryEditorBackend.Instance.OnBuild(buildType, showTimeUsed: false);
+            Snag.Snag_StoryEditorBackend.StoryEditorBackend.Instance.OnBuild(buildType, automated: false);
         }
 
         [HarmonyPostfix]

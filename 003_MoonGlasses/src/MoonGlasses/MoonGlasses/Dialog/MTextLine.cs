@@ -1,5 +1,4 @@
 using HarmonyLib;
-using MoonGlasses.GUI.WorldEditorTab;
 using MoonGlasses.Patches.Dialog.DialogEditor.UIDialogs;
 using MoonGlasses.Snag;
 using MoonGlasses.Utils;
@@ -7,7 +6,6 @@ using System.Windows.Forms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MoonGlasses.UIReference;
 
 namespace MoonGlasses.Patches.Dialog.DialogEditor
 {

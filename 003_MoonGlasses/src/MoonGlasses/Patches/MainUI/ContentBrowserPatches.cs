@@ -1,6 +1,4 @@
 using HarmonyLib;
-using LSFramework.Client.LSP;
-using LSFramework.Client.LSP.UIResources;
 using LSFrameworkPlugin;
 using System.Drawing;
 

@@ -5,6 +5,7 @@ using System;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using HarmonyLib;
+using MoonGlasses.Patches.Dialog.DialogEditor;
 
 namespace MoonGlasses.Patches.Dialog {
     [HarmonyPatch(typeof(MTaggedTextLine), "Text", MethodType.Setter)]

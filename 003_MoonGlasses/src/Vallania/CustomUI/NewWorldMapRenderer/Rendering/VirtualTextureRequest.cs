@@ -21,7 +21,6 @@ using Directory = LSCSharpCore.IO.Directory;
 using File = LSCSharpCore.IO.File;
 using ImageMagick;
 using LSCSharpCore.Common;
-using MoonGlasses.IO;
 
 namespace MoonGlasses.CustomUI.NewWorldMapRenderer.Rendering;
 

@@ -103,7 +103,7 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
                 AutoList(__instance.m_DialogProperties2())
             }).Item1;
 
-            var topPanel = __instance.m_TopDialogDockPanel().Inner;
+            var topPanel = (Control)__instance.m_TopDialogDockPanel().Inner;
             var oldForm = __instance.m_TopDialogContent();
             oldForm.Controls.Clear();
             topPanel.Controls.Remove(oldForm);

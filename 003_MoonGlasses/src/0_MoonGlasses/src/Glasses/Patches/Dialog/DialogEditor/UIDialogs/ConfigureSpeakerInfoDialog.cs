@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using AddonFramework;
 using MoonGlasses.Patches.DarkMode;
-using Glasses.Patches.Localization.ImportExport.VirtualTextures;
 
 namespace MoonGlasses.Patches.Dialog.DialogEditor.UIDialogs
 {
