@@ -22,6 +22,17 @@ namespace Glasses
                 Application.Run(MainWindow);
         }
 
+        // Start-up steps MoonGlasses hooks by name (after the services, and when the plugins are in).
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void InitializeServices()
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void InitBuildCmd()
+        {
+        }
+
         // The toolkit loads MoonGlasses/Core/AddonFramework.dll beside it and calls Loader.InitializeModule().
         private static void LoadAddonFramework()
         {

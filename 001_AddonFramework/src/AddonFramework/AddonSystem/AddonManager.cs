@@ -171,7 +171,7 @@ public static class AddonManager
             {
                 var assembly = Assembly.LoadFrom(assemblyFile);
 
-                var mainType = assembly.GetTypes().FirstOrDefault(x => x != AddonType && AddonType.IsAssignableFrom(x));
+                var mainType = AccessTools.GetTypesFromAssembly(assembly).FirstOrDefault(x => x != AddonType && AddonType.IsAssignableFrom(x));
                 if (mainType == null)
                     continue;
                 Log.Info($"Initializing toolkit addon: {mainType}");

@@ -23,7 +23,7 @@ public static class RunHook
 
     public static void RunCategory(Assembly assembly, string category = null)
     {
-        assembly.GetTypes()
+        AccessTools.GetTypesFromAssembly(assembly)
             .Where(t =>
             {
                 var attribute = t.GetCustomAttribute<RunHookAttribute>();
@@ -34,7 +34,7 @@ public static class RunHook
 
     public static void CleanupAll(Assembly assembly)
     {
-        assembly.GetTypes()
+        AccessTools.GetTypesFromAssembly(assembly)
             .Where(t => t.GetCustomAttribute<RunHookAttribute>() != null)
             .Do(t => t.GetMethod("Cleanup", flags)?.Invoke(null, []));
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using HarmonyLib;
 using LSFrameworkPlugin;
 using VisualHint.SmartPropertyGrid;
 

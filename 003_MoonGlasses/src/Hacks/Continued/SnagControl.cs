@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using HarmonyLib;
 using System.Windows.Forms;
 
 namespace MoonGlasses.Snag {

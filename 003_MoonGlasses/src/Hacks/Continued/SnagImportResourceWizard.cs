@@ -7,6 +7,7 @@ using System;
 using System.Reflection;
 using System.Windows.Forms;
 using VisualHint.SmartPropertyGrid;
+using PropertyGrid = VisualHint.SmartPropertyGrid.PropertyGrid;
 
 namespace MoonGlasses.Snag {
 	public static class Snag_ImportResourceWizard {

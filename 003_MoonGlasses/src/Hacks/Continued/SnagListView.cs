@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Reflection;
+using HarmonyLib;
 using System.Windows.Forms;
 
 namespace MoonGlasses.Snag {

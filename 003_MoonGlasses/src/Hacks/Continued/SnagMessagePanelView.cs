@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using HarmonyLib;
 using MessagePlugin.MVVM.Views;
 using System.Windows.Controls;
 

@@ -9,6 +9,8 @@ namespace MoonGlasses.Native
 {
     public class BaseApp : RefNativeABI<BaseApp, BaseApp.Ϟ>
     {
+        public struct Ϟ { }
+
         [DllImport("GameEngine.dll", EntryPoint = "?GetAppInstance@BaseApp@@SAPEAV1@XZ", CallingConvention = CallingConvention.Cdecl)]
         private static extern unsafe Ϟ* ϞGetAppInstance();
 

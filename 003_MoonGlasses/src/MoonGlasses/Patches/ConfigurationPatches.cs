@@ -1,5 +1,4 @@
 using EoCPlugin;
-using EoCPlugin.Dialogs;
 using HarmonyLib;
 using System;
 using System.Windows;

@@ -1,6 +1,5 @@
 using AddonFramework;
 using EoCPlugin;
-using EoCPlugin.LSX;
 using HarmonyLib;
 using System;
 using System.Collections.Generic;

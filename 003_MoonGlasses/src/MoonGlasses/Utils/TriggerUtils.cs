@@ -36,12 +36,12 @@ public static class TriggerUtils
     private static Bound SphereBounds(Vector3 center, float radius)
     {
         Vector3 half = new Vector3(radius);
-        return new Bound(center + half, center - half);
+        return new Bound(center - half, center + half);
     }
 
     private static Bound BoxBounds(Vector3 center, Vector3 extents)
     {
-        return new Bound(center + extents, center - extents);
+        return new Bound(center - extents, center + extents);
     }
 
     private static Bound PolygonBounds(Vector3 center, List<Vector2> points, float height)

@@ -111,8 +111,8 @@ internal class MapRenderRequest
 
     private static MagickImage PerformMinimapStylization(MagickImage magickImageBase, MagickImage magickImageAo)
     {
-        int newWidth = magickImageBase.Width - 80;
-        int newHeight = magickImageBase.Height - 80;
+        uint newWidth = magickImageBase.Width - 80;
+        uint newHeight = magickImageBase.Height - 80;
         
         MagickImage result = new MagickImage(MagickColors.Transparent, newWidth, newHeight);
         result.Composite(magickImageBase, -40, -40, CompositeOperator.Over);

@@ -1,0 +1,19 @@
+// Stand-in for the toolkit: EditorFramework's version control interface and changelists.
+namespace EditorFramework.VersionControl
+{
+    public interface IVersionControl
+    {
+    }
+
+    public sealed class Changelist
+    {
+        public static readonly Changelist InvalidChangelist = new Changelist(-1);
+
+        public Changelist(int number)
+        {
+            Number = number;
+        }
+
+        public int Number { get; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the toolkit: the LSFrameworkPluginCSharp.FrameworkPlugin namespace (the mod interface).
+namespace LSFrameworkPluginCSharp.FrameworkPlugin
+{
+    public interface IModule
+    {
+        string Path { get; }
+
+        string EditorPath { get; }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the toolkit: LSFrameworkUI's virtual texture resource importer helper.
+namespace LSFrameworkUI.Importer.VirtualTexture.ViewModel
+{
+    public class VirtualTextureResourceImporterHelper
+    {
+    }
+}
