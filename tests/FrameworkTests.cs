@@ -28,8 +28,8 @@ namespace MoonGlasses.Tests
         public FrameworkStart()
         {
             var testAddons = Path.Combine(Path.GetDirectoryName(typeof(FrameworkStart).Assembly.Location), "TestAddons");
-            if (Directory.Exists(AddonManager.RootDirectory))
-                Directory.Delete(AddonManager.RootDirectory, true);
+            if (Directory.Exists(AddonManager.AddonsDirectory))
+                Directory.Delete(AddonManager.AddonsDirectory, true);
             foreach (var name in new[] { "GoodAddon", "OffAddon", "BadAddon" })
                 Place(Path.Combine(testAddons, name + ".dll"), Path.Combine(AddonManager.AddonsDirectory, name, name + ".dll"));
             // Not in a folder of its own name: skipped.
@@ -69,7 +69,13 @@ namespace MoonGlasses.Tests
             (List<string>)Addon("GoodAddon").GetType().Assembly.GetType("TestAddons.Calls").GetField("Log").GetValue(null);
     }
 
-    public class FrameworkTests : IClassFixture<FrameworkStart>
+    [CollectionDefinition("Framework")]
+    public class FrameworkCollection : ICollectionFixture<FrameworkStart>
+    {
+    }
+
+    [Collection("Framework")]
+    public class FrameworkTests
     {
         private readonly FrameworkStart start;
 

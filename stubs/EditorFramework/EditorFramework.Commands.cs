@@ -17,18 +17,20 @@ namespace EditorFramework.Commands
 
     public class CommandManager
     {
-        private readonly List<Command> m_Done = new List<Command>();
+        // Each Do is one undoable step, however many commands it holds.
+        private readonly List<Command[]> m_Done = new List<Command[]>();
         private int m_CleanIndex;
 
         public bool IsClean => m_CleanIndex == m_Done.Count;
 
         public void Do(IEnumerable<Command> commands)
         {
-            foreach (var command in commands)
+            var step = commands.ToArray();
+            foreach (var command in step)
             {
                 command.Do();
-                m_Done.Add(command);
             }
+            m_Done.Add(step);
         }
 
         public void Undo()
@@ -37,9 +39,12 @@ namespace EditorFramework.Commands
             {
                 return;
             }
-            var command = m_Done[m_Done.Count - 1];
+            var step = m_Done[m_Done.Count - 1];
             m_Done.RemoveAt(m_Done.Count - 1);
-            command.Undo();
+            foreach (var command in step.Reverse())
+            {
+                command.Undo();
+            }
         }
 
         public void Clear()

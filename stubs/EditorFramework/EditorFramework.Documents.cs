@@ -61,7 +61,8 @@ namespace EditorFramework.Documents
             return document;
         }
 
-        // Opens a file with the factory for its extension (factories are found in the manager's assembly).
+        // Opens a file with the factory for its extension (factories are found in the manager's assembly; IsSubclassOf
+        // reads base types only, so a type Mono cannot lay out, one with a WPF field, is passed over).
         public Document OpenDocument(string fileName, bool readOnly)
         {
             var open = m_Documents.FirstOrDefault(d => string.Equals(d.FileName, fileName, StringComparison.OrdinalIgnoreCase));
@@ -71,7 +72,7 @@ namespace EditorFramework.Documents
             }
             var extension = System.IO.Path.GetExtension(fileName).TrimStart('.');
             var factory = LoadableTypes(GetType().Assembly)
-                .Where(t => typeof(Factory).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+                .Where(t => t.IsSubclassOf(typeof(Factory)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
                 .Select(t => (Factory)Activator.CreateInstance(t))
                 .FirstOrDefault(f => string.Equals(f.Extension, extension, StringComparison.OrdinalIgnoreCase));
             if (factory == null || !System.IO.File.Exists(fileName))

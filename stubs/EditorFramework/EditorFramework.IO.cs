@@ -69,7 +69,14 @@ namespace EditorFramework.IO
             var directory = System.IO.Path.GetDirectoryName(file.StringPath);
             if (createDirectories && !string.IsNullOrEmpty(directory))
             {
-                System.IO.Directory.CreateDirectory(directory);
+                try
+                {
+                    System.IO.Directory.CreateDirectory(directory);
+                }
+                catch (IOException)
+                {
+                    return false;
+                }
             }
             return string.IsNullOrEmpty(directory) || System.IO.Directory.Exists(directory);
         }

@@ -5,8 +5,10 @@ namespace ls
     {
     }
 
+    // The engine's resource: the field the stand-in engine (stubs/native) writes, its mod name (an ls::FixedString index).
     public struct Resource
     {
+        public uint ModName;
     }
 
     public struct Scene

@@ -22,7 +22,7 @@ namespace EoCPlugin
 
         private void Restyle()
         {
-            m_Scintilla.Invalidate();
+            m_Scintilla.Colorize(0, m_Scintilla.Text.Length);
         }
     }
 

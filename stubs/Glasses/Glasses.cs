@@ -14,22 +14,23 @@ namespace Glasses
         }
     }
 
+    // The splash window's owner: the stand-in keeps its state only (the window itself is WPF in the toolkit).
     public class SplashScreen
     {
-        public Splash Splash { get; private set; }
+        public bool IsShown { get; private set; }
 
         public string InfoText { get; private set; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Show()
         {
-            Splash = new Splash();
+            IsShown = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Close()
         {
-            Splash = null;
+            IsShown = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

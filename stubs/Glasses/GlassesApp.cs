@@ -4,6 +4,12 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using EditorFramework;
+using EditorFramework.MVVM.Services;
+using EditorFramework.Services;
+using EoCPlugin;
+using LSFrameworkPlugin;
+using LSToolFramework;
 
 namespace Glasses
 {
@@ -17,7 +23,25 @@ namespace Glasses
             LoadAddonFramework();
             // The toolkit's first switch: the framework's detour starts the addon manager here.
             AppContext.SetSwitch("Switch.System.Windows.Forms.UseLegacyContextMenuStripSourceControlValue", false);
+
+            var splash = new SplashScreen();
+            splash.Show();
+            splash.SetInfoText("Initializing framework...");
+            FrameworkClass.Instance.Init(IntPtr.Zero);
+            splash.SetInfoText("Initializing services...");
+            InitializeServices();
+            splash.SetInfoText("Initializing plugins...");
+            FrameworkClass.Instance.SetupMenuBars();
+            var plugins = FrameworkClass.Instance.ServiceManager.GetService<PluginService>();
+            plugins.AddPlugin(new LevelPlugin());
+            InitBuildCmd();
+            plugins.AddPlugin(new FrameworkPlugin());
+            splash.Close();
+
             MainWindow = new Form { Text = "Glasses (toolkit stand-in)", Width = 1024, Height = 700 };
+            var menuBar = FrameworkClass.Instance.ServiceManager.GetService<MenuBarService>().MenuStrip;
+            MainWindow.Controls.Add(menuBar);
+            MainWindow.MainMenuStrip = menuBar;
             if (Array.IndexOf(args, "--exit") < 0)
                 Application.Run(MainWindow);
         }
@@ -26,11 +50,19 @@ namespace Glasses
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void InitializeServices()
         {
+            var services = FrameworkClass.Instance.ServiceManager;
+            services.AddService(new PluginService());
+            services.AddService(new MessageService());
+            services.AddService(new SaveService());
+            services.AddService(new InteractionModeService());
+            services.AddService(new PanelService());
+            services.AddService(new ToolBarService());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void InitBuildCmd()
         {
+            // The toolkit sets up its command-line build here; the stand-in has none.
         }
 
         // The toolkit loads MoonGlasses/Core/AddonFramework.dll beside it and calls Loader.InitializeModule().

@@ -1,4 +1,5 @@
-// Stand-in for the toolkit: the LSFrameworkPlugin namespace (framework plugin types, translated strings, flags, the .lsf visitor).
+// Stand-in for the toolkit: the LSFrameworkPlugin namespace (translated strings, flags, the .lsf visitor, the framework plugin, mods,
+// resources and packages, triggers, render frames, and the content browser and animation panels).
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
@@ -6,6 +7,7 @@ using EditorFramework.Sidebar;
 using LSCSharpCore;
 using LSToolFramework;
 using UiLibrary.WinForms.Synchronization.Controls;
+
 namespace LSFrameworkPlugin
 {
     public class MTranslatedStringHandle
@@ -377,8 +379,18 @@ namespace LSFrameworkPlugin
 
         public bool CompareResourceType(MResource other) => other != null && other.GetType() == GetType();
 
-        // The native ls::Resource (none in the stand-in).
-        public unsafe ls.Resource* GetResource() => null;
+        private unsafe ls.Resource* m_Resource;
+
+        // The native ls::Resource, made in the engine's (unmanaged) memory when first asked for.
+        public unsafe ls.Resource* GetResource()
+        {
+            if (m_Resource == null)
+            {
+                m_Resource = (ls.Resource*)System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(ls.Resource));
+                *m_Resource = default;
+            }
+            return m_Resource;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool MoveToMod(MModule module)

@@ -124,10 +124,12 @@ namespace StoryPlugin
         private Panel pnlTop;
         private Panel pnlButtonHolder;
         private Button btnBuild;
+        private Scintilla sciEditor;
 
         public StoryPanel()
         {
             InitializeComponent();
+            UpdateBgColorForScintilla(sciEditor, s_BgColor);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -136,6 +138,7 @@ namespace StoryPlugin
             pnlTop = new Panel();
             pnlButtonHolder = new Panel();
             btnBuild = new Button();
+            sciEditor = new Scintilla();
             pnlTop.SuspendLayout();
             pnlButtonHolder.SuspendLayout();
             SuspendLayout();
@@ -148,6 +151,9 @@ namespace StoryPlugin
             pnlTop.Controls.Add(pnlButtonHolder);
             pnlTop.Dock = DockStyle.Top;
             pnlTop.Name = "pnlTop";
+            sciEditor.Dock = DockStyle.Fill;
+            sciEditor.Name = "sciEditor";
+            Controls.Add(sciEditor);
             Controls.Add(pnlTop);
             BackColor = s_BgColor;
             Name = "StoryPanel";
