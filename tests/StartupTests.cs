@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using AddonFramework.AddonSystem;
 using EditorFramework;
 using EoCUI.ProjectSettings.ViewModels;
@@ -96,7 +98,7 @@ namespace MoonGlasses.Tests
 
                 File.Delete(Path.Combine(dir, "MoonGlasses.xml"));
                 using (TestSetup.AnswerNextDialog(box => { asked++; TestSetup.Click(box, "Yes"); }))
-                    NewAddon().Initialize(dir, typeof(Addon).Assembly);
+                    WithoutWinFormsContext(() => NewAddon().Initialize(dir, typeof(Addon).Assembly));
                 Assert.Equal(2, asked);
                 Assert.True(SentrySdk.IsEnabled);
                 Assert.Contains("<EnableSentry>true</EnableSentry>", File.ReadAllText(Path.Combine(dir, "MoonGlasses.xml")));
@@ -109,6 +111,28 @@ namespace MoonGlasses.Tests
         }
 
         private static Addon NewAddon() => (Addon)Activator.CreateInstance(typeof(Addon), true);
+
+        /// <summary>
+        /// SentryIntegration.Init waits for its system-info task, whose awaits resume on the caller's context. On Windows
+        /// the consent box is native; Mono's is a WinForms form, which would install a WinForms context on this thread
+        /// and leave those awaits waiting for a message loop that the wait blocks. Run such code as on Windows.
+        /// </summary>
+        private static void WithoutWinFormsContext(Action action)
+        {
+            var context = SynchronizationContext.Current;
+            var autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+            SynchronizationContext.SetSynchronizationContext(null);
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
 
         [Fact]
         public void SplashInfoTextOverrideIsRestoredToTheToolkitsLastText()
@@ -179,7 +203,7 @@ namespace MoonGlasses.Tests
 
             try
             {
-                SentryIntegration.Init(Addon.AddonConfig);
+                WithoutWinFormsContext(() => SentryIntegration.Init(Addon.AddonConfig));
                 Assert.True(SentrySdk.IsEnabled);
                 var transaction = SentryIntegration.StartTransaction("on", "test");
                 Assert.NotNull(transaction);

@@ -33,7 +33,9 @@ namespace EditorFramework
         {
             if (ServiceManager.GetService<MenuBarService>() == null)
             {
-                ServiceManager.AddService(new MenuBarService());
+                var menuBar = new MenuBarService();
+                menuBar.MenuStrip.Items.Add(new System.Windows.Forms.ToolStripMenuItem("File") { Name = "File" });
+                ServiceManager.AddService(menuBar);
             }
         }
     }
