@@ -92,8 +92,6 @@ namespace LSDialogPlugin
     {
         private System.Windows.Forms.RichTextBox m_RichTextBox;
         private System.Windows.Forms.FlowLayoutPanel m_BottomPanel;
-        private ICollection<MSpeaker> m_RecordedSpeakers;
-        private ICollection<MSpeaker> m_UnrecordedSpeakers;
 
         public MTextLine()
         {
@@ -115,8 +113,6 @@ namespace LSDialogPlugin
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetRecordedSpeakers(ICollection<MSpeaker> recordedSpeakers, ICollection<MSpeaker> unrecordedSpeakers)
         {
-            m_RecordedSpeakers = recordedSpeakers;
-            m_UnrecordedSpeakers = unrecordedSpeakers;
         }
 
         protected void raise_TextUpdated(object sender, EventArgs e)

@@ -7,7 +7,6 @@ namespace EditorFramework.Commands.Collections
         private readonly ICollection<T> m_Collection;
 
         public AddElementToCollectionCommand(T element, ICollection<T> collection, string name)
-            : base(name)
         {
             m_Element = element;
             m_Collection = collection;
@@ -24,7 +23,6 @@ namespace EditorFramework.Commands.Collections
         private readonly ICollection<T> m_Collection;
 
         public RemoveElementFromCollectionCommand(T element, ICollection<T> collection, string name)
-            : base(name)
         {
             m_Element = element;
             m_Collection = collection;

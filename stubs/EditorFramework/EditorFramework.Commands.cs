@@ -3,13 +3,6 @@ namespace EditorFramework.Commands
 {
     public abstract class Command
     {
-        protected Command(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
-
         public abstract void Do();
 
         public abstract void Undo();

@@ -1,16 +1,10 @@
-// Stand-in for the toolkit: EditorFramework's assertion manager (failed assertions are recorded).
+// Stand-in for the toolkit: EditorFramework's assertion manager.
 namespace EditorFramework.Common
 {
     public static class AssertionManager
     {
-        public static List<string> FailedAssertions { get; } = new List<string>();
-
         public static void Assert(bool condition, string message)
         {
-            if (!condition)
-            {
-                FailedAssertions.Add(message);
-            }
         }
     }
 }

@@ -18,10 +18,7 @@ namespace EditorFramework.Documents
     {
         protected Document(DocumentManager manager)
         {
-            Manager = manager;
         }
-
-        public DocumentManager Manager { get; }
 
         public CommandManager Commands { get; } = new CommandManager();
 
@@ -52,8 +49,6 @@ namespace EditorFramework.Documents
     public class DocumentManager
     {
         private readonly List<Document> m_Documents = new List<Document>();
-
-        public IReadOnlyList<Document> Documents => m_Documents;
 
         public Document NewDocument(Document document)
         {

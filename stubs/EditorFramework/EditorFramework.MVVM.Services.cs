@@ -6,27 +6,16 @@ namespace EditorFramework.MVVM.Services
     public enum EDockState
     {
         Document,
-        Float,
-        DockLeft,
-        DockRight,
-        DockTop,
-        DockBottom,
     }
 
     public class PanelService
     {
-        public List<(object View, string Title, EDockState DockState)> Panels { get; } = new List<(object, string, EDockState)>();
-
-        public object ShownPanel { get; private set; }
-
         public void AddPanel(object view, string title, EDockState dockState)
         {
-            Panels.Add((view, title, dockState));
         }
 
         public void Show(object view)
         {
-            ShownPanel = view;
         }
     }
 

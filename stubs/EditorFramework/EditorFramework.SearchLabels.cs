@@ -13,8 +13,6 @@ namespace EditorFramework.SearchLabels
 
     public class SearchLabelGroup
     {
-        public string Name { get; set; }
-
         public List<SearchLabel> Labels { get; } = new List<SearchLabel>();
     }
 

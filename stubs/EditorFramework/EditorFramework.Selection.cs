@@ -3,12 +3,6 @@ namespace EditorFramework.Selection
 {
     public class SelectionEventArgs : EventArgs
     {
-        public SelectionEventArgs(IReadOnlyList<object> selection)
-        {
-            Selection = selection;
-        }
-
-        public IReadOnlyList<object> Selection { get; }
     }
 
     public class SelectionManager
@@ -23,7 +17,7 @@ namespace EditorFramework.Selection
         {
             m_Selection.Clear();
             m_Selection.AddRange(objects);
-            SelectionChanged?.Invoke(this, new SelectionEventArgs(m_Selection.ToList()));
+            SelectionChanged?.Invoke(this, new SelectionEventArgs());
         }
 
         public void ClearSelection()

@@ -23,15 +23,10 @@ namespace EditorFramework.Services
 
     public class MessageService
     {
-        public List<string> InfoMessages { get; } = new List<string>();
-
         public List<string> ErrorMessages { get; } = new List<string>();
-
-        public List<IBackgroundTaskItem> Tasks { get; } = new List<IBackgroundTaskItem>();
 
         public void PostInfoMessage(string message)
         {
-            InfoMessages.Add(message);
         }
 
         public void PostErrorMessage(string message)
@@ -41,9 +36,7 @@ namespace EditorFramework.Services
 
         public IBackgroundTaskItem AddTask(string name)
         {
-            var task = new BackgroundTaskItem(name);
-            Tasks.Add(task);
-            return task;
+            return new BackgroundTaskItem();
         }
     }
 
@@ -54,11 +47,8 @@ namespace EditorFramework.Services
 
     public class InteractionModeService
     {
-        public string ActiveInteractionMode { get; private set; } = "Default";
-
         public void ActivateDefaultInteractionMode()
         {
-            ActiveInteractionMode = "Default";
         }
     }
 
@@ -72,8 +62,6 @@ namespace EditorFramework.Services
 
     public interface IBackgroundSubtaskItem
     {
-        string Name { get; }
-
         float Progress { get; set; }
 
         EProgressStage Stage { get; set; }
@@ -85,8 +73,6 @@ namespace EditorFramework.Services
 
     public interface IBackgroundTaskItem
     {
-        string Name { get; }
-
         BackgroundWorker Worker { get; set; }
 
         IBackgroundSubtaskItem AddSubtask(string name);
@@ -98,22 +84,11 @@ namespace EditorFramework.Services
 
     internal sealed class BackgroundTaskItem : IBackgroundTaskItem
     {
-        private readonly List<IBackgroundSubtaskItem> m_Subtasks = new List<IBackgroundSubtaskItem>();
-
-        public BackgroundTaskItem(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
-
         public BackgroundWorker Worker { get; set; }
 
         public IBackgroundSubtaskItem AddSubtask(string name)
         {
-            var subtask = new BackgroundSubtaskItem(name);
-            m_Subtasks.Add(subtask);
-            return subtask;
+            return new BackgroundSubtaskItem(name);
         }
 
         public void ActivateSubtask(IBackgroundSubtaskItem subtask)
@@ -134,11 +109,8 @@ namespace EditorFramework.Services
     {
         public BackgroundSubtaskItem(string name)
         {
-            Name = name;
             OutputDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "BackgroundTasks", name);
         }
-
-        public string Name { get; }
 
         public float Progress { get; set; }
 

@@ -7,13 +7,6 @@ namespace EditorFramework.VersionControl
 
     public sealed class Changelist
     {
-        public static readonly Changelist InvalidChangelist = new Changelist(-1);
-
-        public Changelist(int number)
-        {
-            Number = number;
-        }
-
-        public int Number { get; }
+        public static readonly Changelist InvalidChangelist = new Changelist();
     }
 }

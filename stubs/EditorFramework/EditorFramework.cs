@@ -20,12 +20,9 @@ namespace EditorFramework
 
         public bool SandboxModeEnabled { get; set; }
 
-        public IntPtr WindowHandle { get; private set; }
-
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Init(IntPtr windowHandle)
         {
-            WindowHandle = windowHandle;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -38,13 +38,7 @@ namespace LSCSharpCore.Xml
             return true;
         }
 
-        public bool Visit(string name, ref int value) => VisitValue(name, ref value, s => int.Parse(s, CultureInfo.InvariantCulture), v => v.ToString(CultureInfo.InvariantCulture));
-
-        public bool Visit(string name, ref uint value) => VisitValue(name, ref value, s => uint.Parse(s, CultureInfo.InvariantCulture), v => v.ToString(CultureInfo.InvariantCulture));
-
         public bool Visit(string name, ref float value) => VisitValue(name, ref value, s => float.Parse(s, CultureInfo.InvariantCulture), v => v.ToString("R", CultureInfo.InvariantCulture));
-
-        public bool Visit(string name, ref bool value) => VisitValue(name, ref value, bool.Parse, v => v ? "true" : "false");
 
         public bool Visit(string name, ref Guid value) => VisitValue(name, ref value, Guid.Parse, v => v.ToString());
 

@@ -18,8 +18,6 @@ namespace LSImport.Base
 
     public interface IResolveResult
     {
-        string ResolvedPath { get; }
-
         ICollection<string> ResolvedTokens { get; }
     }
 
@@ -81,12 +79,11 @@ namespace LSImport.Base
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IResolveResult TryResolve(string tokenizedPath)
         {
-            var result = new ResolveResult { ResolvedPath = tokenizedPath };
+            var result = new ResolveResult();
             foreach (var root in Roots)
             {
                 if (tokenizedPath.StartsWith(root.Key, StringComparison.Ordinal))
                 {
-                    result.ResolvedPath = root.Value + tokenizedPath.Substring(root.Key.Length);
                     result.ResolvedTokens.Add(root.Key);
                 }
             }
@@ -102,8 +99,6 @@ namespace LSImport.Base
 
         private sealed class ResolveResult : IResolveResult
         {
-            public string ResolvedPath { get; set; }
-
             public ICollection<string> ResolvedTokens { get; } = new List<string>();
         }
     }
@@ -230,11 +225,8 @@ namespace LSImport.Base
 
         public IntermediateSettingsProvider(string extension, Func<Path, Task<T>> deserialize)
         {
-            Extension = extension;
             m_Deserialize = deserialize;
         }
-
-        public string Extension { get; }
 
         public Task<T> DeserializeIntermediateSettingsAsync(Path settingsFile) => m_Deserialize(settingsFile);
     }

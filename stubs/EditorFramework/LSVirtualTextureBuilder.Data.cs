@@ -3,14 +3,5 @@ namespace LSVirtualTextureBuilder.Data
 {
     public struct VirtualTextureGenericSetting
     {
-        public VirtualTextureGenericSetting(string name, string value)
-        {
-            Name = name;
-            Value = value;
-        }
-
-        public string Name { get; }
-
-        public string Value { get; }
     }
 }

@@ -15,8 +15,6 @@ namespace LSVirtualTextureBuilder
     public enum ETextureScale
     {
         One,
-        Half,
-        Quarter,
     }
 
     public enum MVirtualTextureLayerConfig
@@ -41,13 +39,7 @@ namespace LSVirtualTextureBuilder
     {
         public XVirtualTextureSource(ICompressionService compressionService, IImportTextureLayerData data)
         {
-            CompressionService = compressionService;
-            Data = data;
         }
-
-        public ICompressionService CompressionService { get; }
-
-        public IImportTextureLayerData Data { get; }
     }
 
     public class VirtualTextureGenericSettings

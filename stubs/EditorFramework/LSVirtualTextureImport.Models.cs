@@ -64,10 +64,7 @@ namespace LSVirtualTextureImport.Models
     {
         public TokenizedReferences(MVirtualTextureLayerConfig layerConfig)
         {
-            LayerConfig = layerConfig;
         }
-
-        public MVirtualTextureLayerConfig LayerConfig { get; }
 
         public ITokenizer Tokenizer => LSImport.Base.Tokenizer.Instance;
 
@@ -113,13 +110,7 @@ namespace LSVirtualTextureImport.Models
     {
         public TextureLayerSettings(ELayer layer, ICompressionService compressionService)
         {
-            Layer = layer;
-            CompressionService = compressionService;
         }
-
-        public ELayer Layer { get; }
-
-        public ICompressionService CompressionService { get; }
 
         public ETextureScale Scale { get; set; }
 
@@ -141,13 +132,7 @@ namespace LSVirtualTextureImport.Models
     {
         public IntermediateTextureLayerSettingsDeserializer(ISettingsProvider<ITextureLayerSettings> settingsProvider, ELayer layer)
         {
-            SettingsProvider = settingsProvider;
-            Layer = layer;
         }
-
-        public ISettingsProvider<ITextureLayerSettings> SettingsProvider { get; }
-
-        public ELayer Layer { get; }
     }
 
     public class TextureLayerSourceDataProvider : ISourceDataProvider<IImportTextureLayerData, IMutableTextureLayerSettings>

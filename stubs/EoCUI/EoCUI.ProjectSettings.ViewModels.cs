@@ -3,12 +3,6 @@ namespace EoCUI.ProjectSettings.ViewModels
 {
     public class ProjectSettingsWindowViewModel
     {
-        public ProjectSettingsWindowViewModel(ProjectSettingsDescriptor descriptor)
-        {
-            Descriptor = descriptor;
-        }
-
-        public ProjectSettingsDescriptor Descriptor { get; }
     }
 
     public class ProjectSettingsPublishingViewModel

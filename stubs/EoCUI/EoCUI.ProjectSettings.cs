@@ -13,7 +13,7 @@ namespace EoCUI.ProjectSettings
 
         public ProjectSettingsWindow(ProjectSettingsDescriptor descriptor, bool isNewProject)
         {
-            m_ViewModel = new ProjectSettingsWindowViewModel(descriptor);
+            m_ViewModel = new ProjectSettingsWindowViewModel();
         }
 
         // The window's WPF content (a Grid in the toolkit); none here.

@@ -17,20 +17,16 @@ namespace Glasses
     // The splash window's owner: the stand-in keeps its state only (the window itself is WPF in the toolkit).
     public class SplashScreen
     {
-        public bool IsShown { get; private set; }
-
         public string InfoText { get; private set; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Show()
         {
-            IsShown = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Close()
         {
-            IsShown = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

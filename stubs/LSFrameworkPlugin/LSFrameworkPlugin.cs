@@ -357,11 +357,8 @@ namespace LSFrameworkPlugin
 
     public class SceneEventListener
     {
-        public bool Enabled { get; private set; } = true;
-
         public void SetEnabled(bool enabled)
         {
-            Enabled = enabled;
         }
     }
 
@@ -617,8 +614,6 @@ namespace LSFrameworkPlugin
 
         public MCamera ActiveCamera { get; } = new MCamera();
 
-        public Guid ActiveCameraId { get; private set; }
-
         // The native render view and scene (none in the stand-in).
         public ls.GameRenderView* GameRenderView => null;
 
@@ -630,7 +625,6 @@ namespace LSFrameworkPlugin
 
         public void ActivateCamera(Guid cameraId)
         {
-            ActiveCameraId = cameraId;
         }
     }
 
@@ -641,19 +635,14 @@ namespace LSFrameworkPlugin
 
         public MScreenshot(LSCSharpCore.Path path, bool showWhenDone, Action<MScreenshot> onFinished)
         {
-            FilePath = path;
             m_OnFinished = onFinished;
         }
-
-        public LSCSharpCore.Path FilePath { get; }
 
         public int RenderFrameId { get; set; }
 
         public uint ImageWidth { get; set; }
 
         public uint ImageHeight { get; set; }
-
-        public bool IsCancelled { get; private set; }
 
         public void StartScreenshot()
         {
@@ -662,14 +651,11 @@ namespace LSFrameworkPlugin
 
         public void CancelScreenshot()
         {
-            IsCancelled = true;
         }
     }
 
     public class PreAndPostRenderPlugin : PluginBase
     {
-        public bool IsRendering { get; private set; }
-
         public override bool Init() => true;
 
         public override bool Start() => true;
@@ -678,12 +664,10 @@ namespace LSFrameworkPlugin
 
         public void OnPreRender()
         {
-            IsRendering = true;
         }
 
         public void OnPostRender()
         {
-            IsRendering = false;
         }
     }
 
@@ -982,16 +966,12 @@ namespace LSFrameworkPlugin
 
     public class WorldMapRendererPlugin : PluginBase
     {
-        private readonly FrameworkPlugin m_FrameworkPlugin;
         private WorldMapRendererPanel m_WorldMapRendererPanel;
 
         public WorldMapRendererPlugin(FrameworkPlugin frameworkPlugin, WorldMapRendererPanel panel)
         {
-            m_FrameworkPlugin = frameworkPlugin;
             m_WorldMapRendererPanel = panel;
         }
-
-        public bool IsRendering { get; private set; }
 
         public override bool Init() => true;
 
@@ -1001,12 +981,10 @@ namespace LSFrameworkPlugin
 
         public void OnWorldMapRenderBegin(bool hideObjects)
         {
-            IsRendering = true;
         }
 
         public void OnWorldMapRenderEnd(bool showObjects)
         {
-            IsRendering = false;
         }
     }
 
@@ -1030,11 +1008,8 @@ namespace LSFrameworkPlugin
 
     public struct MVirtualTextureLayer
     {
-        public LSVirtualTextureBuilder.VirtualTextureGenericSettings GenericSettings { get; private set; }
-
         public LSCSharpCore.Common.IResult UpdateGenericSettings(ref LSVirtualTextureBuilder.VirtualTextureGenericSettings settings)
         {
-            GenericSettings = settings;
             return LSCSharpCore.Common.Result.Ok();
         }
     }

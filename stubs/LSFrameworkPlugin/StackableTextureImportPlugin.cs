@@ -13,11 +13,8 @@ namespace StackableTextureImportPlugin
     {
         public Guid TileSet { get; set; }
 
-        public MVirtualTextureLayerConfig LayerConfig { get; private set; }
-
         public MStackedTextureResource SwitchConfig(MVirtualTextureLayerConfig layerConfig)
         {
-            LayerConfig = layerConfig;
             return this;
         }
     }

@@ -3,8 +3,6 @@ namespace LSFrameworkPluginCSharp.FrameworkPlugin
 {
     public interface IModule
     {
-        string Path { get; }
-
         string EditorPath { get; }
     }
 }

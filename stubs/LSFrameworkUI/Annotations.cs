@@ -9,7 +9,6 @@ namespace LSFrameworkUI.Annotations
         Default = 1,
         Itself = 1,
         Members = 2,
-        WithInheritors = 4,
         WithMembers = Itself | Members,
     }
 
@@ -19,16 +18,12 @@ namespace LSFrameworkUI.Annotations
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.GenericParameter)]
     public sealed class MeansImplicitUseAttribute : Attribute
     {
-        public MeansImplicitUseAttribute(ImplicitUseTargetFlags targetFlags = ImplicitUseTargetFlags.Default) => TargetFlags = targetFlags;
-
-        public ImplicitUseTargetFlags TargetFlags { get; }
+        public MeansImplicitUseAttribute(ImplicitUseTargetFlags targetFlags = ImplicitUseTargetFlags.Default) { }
     }
 
     [AttributeUsage(AttributeTargets.All)]
     public sealed class UsedImplicitlyAttribute : Attribute
     {
-        public UsedImplicitlyAttribute(ImplicitUseTargetFlags targetFlags = ImplicitUseTargetFlags.Default) => TargetFlags = targetFlags;
-
-        public ImplicitUseTargetFlags TargetFlags { get; }
+        public UsedImplicitlyAttribute(ImplicitUseTargetFlags targetFlags = ImplicitUseTargetFlags.Default) { }
     }
 }

@@ -104,7 +104,6 @@ namespace ScintillaNET
 
     public enum MarginType
     {
-        Symbol = 0,
         BackColor = 2
     }
 

@@ -10,12 +10,9 @@ namespace TimelineEditor.Plugin.Preview
             InitializeComponent();
         }
 
-        public bool IsComponentInitialized { get; private set; }
-
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void InitializeComponent()
         {
-            IsComponentInitialized = true;
         }
     }
 }

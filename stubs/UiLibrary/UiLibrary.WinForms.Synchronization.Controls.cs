@@ -66,14 +66,9 @@ namespace UiLibrary.WinForms.Synchronization.Controls
         private static SolidBrush whiteBrush = new SolidBrush(Color.White);
         private static Pen animationSeparator = new Pen(Color.LightGray);
 
-        private readonly SynchControl m_Owner;
-        private readonly int m_TrackIndex;
-
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SynchTrackControl(SynchControl owner, int trackIndex)
         {
-            m_Owner = owner;
-            m_TrackIndex = trackIndex;
             DefaultTrackBarColor = Color.LightSteelBlue;
             SelectedTrackBarColor = Color.SteelBlue;
             Size = new Size(400, 24);

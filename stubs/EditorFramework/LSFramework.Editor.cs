@@ -1,7 +1,0 @@
-// Stand-in for the toolkit: the namespace LSFramework.Editor. MoonGlasses imports it and uses none of its types.
-namespace LSFramework.Editor
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
