@@ -80,9 +80,12 @@ namespace MoonGlasses.Tests
 
                 var editor = DarkModeView.One<Scintilla>(panel);
                 editor.Text = "IF Dead THEN";
+                editor.Styles[5].ForeColor = Color.FromArgb(128, 128, 128);
                 panel.RefreshInternal();
                 Assert.Equal(DarkModeOSColors.Control, editor.Styles[Style.Default].BackColor);
                 Assert.True(editor.Styles[Style.Default].ForeColor.GetBrightness() > 0.9, "black text turns light");
+                var grey = editor.Styles[5].ForeColor;
+                Assert.True(grey.R == grey.G && grey.G == grey.B, $"grey text stays grey, not {grey}");
                 Assert.Equal(Color.FromArgb(30, 220, 220), editor.Styles.LineNumber.ForeColor);
                 Assert.Equal(BorderStyle.None, editor.BorderStyle);
                 Assert.Equal(DarkModeOSColors.Control, editor.Margins.FoldMarginColor);

@@ -65,8 +65,10 @@ namespace MoonGlasses.Tests
         public static object Call(string typeName, string method) =>
             Addon("GoodAddon").GetType().Assembly.GetType(typeName).GetMethod(method).Invoke(null, null);
 
-        public static List<string> Calls =>
-            (List<string>)Addon("GoodAddon").GetType().Assembly.GetType("TestAddons.Calls").GetField("Log").GetValue(null);
+        public static List<string> Calls => CallsOf("GoodAddon");
+
+        public static List<string> CallsOf(string id) =>
+            (List<string>)Addon(id).GetType().Assembly.GetType("TestAddons.Calls").GetField("Log").GetValue(null);
     }
 
     [CollectionDefinition("Framework")]
@@ -106,8 +108,9 @@ namespace MoonGlasses.Tests
         [Fact]
         public void DisabledAddonIsNotActivatedAndAFailureDoesNotStopTheRest()
         {
-            // OffAddon throws when activated, BadAddon throws: only GoodAddon's activation shows.
+            // OffAddon marks its activation in its own log, BadAddon throws: only GoodAddon's activation shows.
             Assert.Contains("Activate", FrameworkStart.Calls);
+            Assert.DoesNotContain("Activate", FrameworkStart.CallsOf("OffAddon"));
             Assert.Equal("patched", FrameworkStart.Call("TestAddons.Target", "Plain"));
         }
 

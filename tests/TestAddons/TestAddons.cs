@@ -72,7 +72,7 @@ namespace TestAddons
 
         private OffAddon() : base("OffAddon") { }
 
-        public override void Activate() => throw new InvalidOperationException("a disabled addon is not activated");
+        public override void Activate() => Calls.Log.Add("Activate");
     }
 #else
     public class BadAddon : BaseToolkitAddon<BadAddon, BadAddon.Config>

@@ -45,7 +45,7 @@ namespace MoonGlasses.Patches.MainUI {
 
         static Color ForeColorToDark(Color color) {
             HslColor.RgbToHls(color.R, color.G, color.B, out double hue, out double luminance, out double saturation);
-            saturation = Math.Max(saturation * 1.3, 1);
+            saturation = Math.Min(saturation * 1.3, 1);
             luminance = 1 - luminance;
             luminance = luminance < 0.5 ? Math.Max(luminance * 1.2, 0.5) : luminance < 0.9 ? Math.Min(0.9 - (0.9 - luminance) * 1.2, 0.5) : luminance;
             HslColor.HlsToRgb(hue, luminance, saturation, out byte r, out byte g, out byte b);
