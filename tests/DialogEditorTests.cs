@@ -14,6 +14,7 @@ using LSFrameworkPlugin;
 using MoonGlasses.Patches.DarkMode;
 using MoonGlasses.Patches.Dialog;
 using MoonGlasses.Patches.Dialog.DialogEditor;
+using MoonGlasses.Patches.Dialog.DialogEditor.UIDialogs;
 using MoonGlasses.Patches.Dialog.Localization;
 using UiLibrary.Styles;
 using Xunit;
@@ -238,6 +239,13 @@ namespace MoonGlasses.Tests
                 AddVoice(line, Press("OK"), Press("Create"), Ok(messages), Press("Next"), Press("OK"), Ok(messages));
                 AddVoice(line, Press("OK"), Press("Next"), f => Browse(f, wav), Ok(messages));
                 AddVoice(Line(Handle, new MSpeaker { m_ID = other }), Press("OK"), Press("Next"), f => Browse(f, wem), Ok(messages));
+
+                // No voice file but a default one: Cancel on the placeholder warning keeps the dialog open.
+                using var placeholder = new AddVoiceDialog(new SpeakerInfo(SpeakerId, new Dictionary<string, string> { ["SoundBank"] = "", ["DefaultVoiceLine"] = wem }));
+                AccessTools.Field(typeof(AddVoiceDialog), "selectedVoiceFile").SetValue(placeholder, null);
+                Answers(Click(messages, "Cancel"));
+                AccessTools.Method(typeof(AddVoiceDialog), "BtnOK_Click").Invoke(placeholder, new object[] { null, EventArgs.Empty });
+                Assert.Equal(DialogResult.None, placeholder.DialogResult);
             }
 
             Assert.Equal(new[]
@@ -249,6 +257,7 @@ namespace MoonGlasses.Tests
                 "No Voice file selected. And the default is not set.",
                 "Invalid voice file. Must be a WEM file: " + wav,
                 "Speaker ID not found: " + other,
+                "No Voice file selected. Placeholder sound will be used.",
             }, messages);
             Assert.Equal(SpeakerId + ": ", Soundbank());
             Assert.Equal(new[] { "0b0b0b0b111111111111111111111111.lsf", ShortId + ".lsf" },
@@ -416,7 +425,9 @@ namespace MoonGlasses.Tests
             roll.AdvantageReason.Content = "Advantage";
             var dialog = new MDialog("Mods/T5/Story/Dialogs/Loca.lsj", false);
             // Two changed lines of one tagged text: the text is renewed once, each line's version moves by one.
-            dialog.Nodes.AddRange(new MDialogNode[] { Node(new[] { added, changed }), Node(new[] { kept }), new MDialogNode { Properties = roll } });
+            // A node's other tagged texts stay with it.
+            var node = Node(new[] { added, changed }, new[] { Line("hother", 2) });
+            dialog.Nodes.AddRange(new MDialogNode[] { node, Node(new[] { kept }), new MDialogNode { Properties = roll } });
 
             using (TestSetup.Patch(typeof(LocalLocalizationServicePatches)))
                 ((IDialogLocalizationService)service).LocalizeDialogAsync(dialog).Wait();
@@ -426,6 +437,7 @@ namespace MoonGlasses.Tests
             Assert.Equal(1, handle.Version);
             Assert.Equal(("hchanged", 4), (changed.TranslatedString.Handle.Handle, changed.TranslatedString.Handle.Version));
             Assert.Equal(("hkept", 1), (kept.TranslatedString.Handle.Handle, kept.TranslatedString.Handle.Version));
+            Assert.Equal(2, ((MBaseTaggedNodeProperties)node.Properties).TaggedTexts.Count);
             Assert.Equal(1, roll.AdvantageReason.Handle.Version);
             Assert.Equal(new Dictionary<string, string>
             {

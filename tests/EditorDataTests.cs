@@ -101,12 +101,12 @@ namespace MoonGlasses.Tests
         public void LabelGeneratorsGiveFlagsEnumsAndOnOffPairsOfTheirTemplateKind()
         {
             _ = LabelDefinitions.Instance;
-            var item = new MItem { IsReady = true, StoryItem = true, CanBeImprovisedWeapon = true, InventoryType = EInventoryType.Key };
+            var item = new MItem { IsReady = true, StoryItem = true, CanBeImprovisedWeapon = true, InventoryType = EInventoryType.Key, ConstellationConfigName = "Stars" };
             item.BookType.Value = EBookType.HandNote;
             item.OnUseActions.Value.Add(new MActionData { ActionType = EActionType.Consume });
             var itemLabels = LabelGeneratorIndex.ApplyLabels(item);
-            Assert.Superset(new HashSet<string> { "StoryItem", "Book:HandNote", "Book:Paper", "Book:Scroll", "Inventory:Key", "ImprovisedWeapon", "!InteractionDisabled", "Consumable", "OnUseActions" }, itemLabels.ToHashSet());
-            Assert.Empty(itemLabels.Intersect(new[] { "WIP", "Book:Book", "!ImprovisedWeapon", "InteractionDisabled", "Combinable", "Boss" }));
+            Assert.Superset(new HashSet<string> { "StoryItem", "Book:HandNote", "Book:Paper", "Book:Scroll", "Inventory:Key", "ImprovisedWeapon", "!InteractionDisabled", "Consumable", "OnUseActions", "HasConstellation" }, itemLabels.ToHashSet());
+            Assert.Empty(itemLabels.Intersect(new[] { "WIP", "Book:Book", "!ImprovisedWeapon", "InteractionDisabled", "Combinable", "Boss", "HasAnubis" }));
 
             var character = new MCharacter { IsBoss = true, CanFight = true };
             character.Treasure.Value.Add("Gold");
@@ -230,6 +230,13 @@ namespace MoonGlasses.Tests
                 Assert.False(LSCSharpCore.IO.File.Exists(Path.Combine(TestSetup.Root, "T7Outside", "Public", "T7", "Override.txt")));
                 Assert.False(LSCSharpCore.IO.File.Exists(data + "Public/T7/Missing.txt"));
                 Assert.Throws<DirectoryNotFoundException>(() => XmlReader.Create(Path.Combine(TestSetup.Root, "T7Outside", "Public", "T7", "Override.xml")));
+
+                // Without the archive nothing is overridden, and reads go on.
+                File.Delete(Archive);
+                typeof(ReadDataOverridePatch).TypeInitializer.Invoke(null, null);
+                Assert.False(LSCSharpCore.IO.File.Exists(data + "Public/T7/Override.txt"));
+                WriteArchive(("Public/T7/Override.txt", "from the archive"), ("Public/T7/Override.xml", "<Overridden />"));
+                typeof(ReadDataOverridePatch).TypeInitializer.Invoke(null, null);
             }
         }
 
@@ -383,6 +390,11 @@ namespace MoonGlasses.Tests
             Assert.False(Directory.Exists(to));
             Assert.StartsWith("Failed to move 1 elements to destination mod.", MacrosHelper.MessageService.ErrorMessages.Skip(errors).Single());
             Assert.True(File.Exists(Path.Combine(from, "Public", "Rock.lsf")));
+
+            // A step that throws (a folder stands where the file goes) aborts the move too.
+            Directory.CreateDirectory(Path.Combine(to, "Public", "Rock.lsf"));
+            Assert.False(Move(Payload("Public/Rock.lsf")));
+            Assert.StartsWith("Failed to move data to destination mod.", MacrosHelper.MessageService.ErrorMessages.Last());
         }
 
         private Payload Payload(params string[] files)

@@ -30,7 +30,8 @@ namespace MoonGlasses.Tests
             var testAddons = Path.Combine(Path.GetDirectoryName(typeof(FrameworkStart).Assembly.Location), "TestAddons");
             if (Directory.Exists(AddonManager.AddonsDirectory))
                 Directory.Delete(AddonManager.AddonsDirectory, true);
-            foreach (var name in new[] { "GoodAddon", "OffAddon", "BadAddon" })
+            // A dot in the name (Bad.Addon/Bad.Addon.dll) is no extension.
+            foreach (var name in new[] { "GoodAddon", "OffAddon", "Bad.Addon" })
                 Place(Path.Combine(testAddons, name + ".dll"), Path.Combine(AddonManager.AddonsDirectory, name, name + ".dll"));
             // Not in a folder of its own name: skipped.
             Place(Path.Combine(testAddons, "GoodAddon.dll"), Path.Combine(AddonManager.AddonsDirectory, "Stray", "GoodAddon.dll"));
@@ -183,6 +184,7 @@ namespace MoonGlasses.Tests
         {
             public string Name { get; set; }
             public int Count { get; set; }
+            public string Label => Name + Count;
         }
 
         private class TomlPlugin : BasePlugin

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using System.Text;
 using EditorFramework.Sidebar;
@@ -13,6 +15,7 @@ using MoonGlasses.CustomUI.NewWorldMapRenderer;
 using MoonGlasses.CustomUI.NewWorldMapRenderer.Documents;
 using MoonGlasses.CustomUI.NewWorldMapRenderer.MVVM.ViewModels;
 using MoonGlasses.CustomUI.NewWorldMapRenderer.Rendering;
+using MoonGlasses.Native;
 using MoonGlasses.Snag;
 using MoonGlasses.Utils;
 using Xunit;
@@ -104,6 +107,12 @@ namespace MoonGlasses.Tests
         }
 
         [Fact]
+        public unsafe void EngineBindings_ReachTheBaseAppsEntityManager()
+        {
+            Assert.True(BaseApp.EntityManager != null);
+        }
+
+        [Fact]
         public void MapTextureFileDef_NamesEachTextureOfAPatch_AndRefusesAnUnknownType()
         {
             var def = new MapTextureFileDef("Camp", "/renders/Camp");
@@ -184,6 +193,16 @@ namespace MoonGlasses.Tests
         internal unsafe class NativeHolder
         {
             public int* Value;
+        }
+
+        internal struct Counter
+        {
+            public int Count;
+        }
+
+        internal class Named
+        {
+            public string Name;
         }
 
         /// <summary>
@@ -323,6 +342,27 @@ namespace MoonGlasses.Tests
             Assert.True(accessor.TryGetPtr(holder) == &second);
 
             Assert.Throws<ArgumentException>(() => SnagTools.PointerFieldRefAccess<NativeHolder, long>(nameof(NativeHolder.Value)));
+
+            // A struct's field is set in the caller's struct; an accessor of another kind is no field accessor.
+            var counter = new Counter();
+            new FieldAccessorField<Counter, int>(AccessTools.Field(typeof(Counter), nameof(Counter.Count))).Set(ref counter, 3);
+            Assert.Equal(3, counter.Count);
+            FieldAccessor byRef = new FieldAccessorFieldRef<object, object>(AccessTools.Field(typeof(Named), nameof(Named.Name)));
+            Assert.Null(byRef.AsField<Named, string>());
+            Assert.Null(byRef.AsStructFieldRef<Counter, int>());
+            Assert.Null(byRef.AsPointerFieldRef<int>());
+            Assert.Null(byRef.AsPointerFieldRef<NativeHolder, int>());
+        }
+
+        [Fact]
+        public void ComputedCollection_FollowsItsSourceAtTheSameIndex()
+        {
+            var source = new ObservableCollection<string> { "a", "c" };
+            var target = new ObservableCollection<string>();
+            CollectionUtils.SyncComputedCollection(source, target, s => s.ToUpper());
+            source.Insert(1, "b");
+            source.RemoveAt(0);
+            Assert.Equal(new[] { "B", "C" }, target);
         }
 
         [Fact]
@@ -342,6 +382,23 @@ namespace MoonGlasses.Tests
                 harmony.UnpatchAll(harmony.Id);
             }
             Assert.Equal("ArgumentException:old", TranspiledMethod.Run());
+
+            // Two try/fault blocks in a row: both are taken out, with their markers.
+            CodeInstruction Marked(OpCode opcode, ExceptionBlockType block)
+            {
+                var instruction = new CodeInstruction(opcode);
+                instruction.blocks.Add(new ExceptionBlock(block));
+                return instruction;
+            }
+            var twoTries = new List<CodeInstruction>();
+            for (var i = 0; i < 2; i++)
+                twoTries.AddRange(new[] { Marked(OpCodes.Nop, ExceptionBlockType.BeginExceptionBlock), new CodeInstruction(OpCodes.Nop),
+                    Marked(OpCodes.Nop, ExceptionBlockType.BeginFaultBlock), Marked(OpCodes.Endfinally, ExceptionBlockType.EndExceptionBlock) });
+            twoTries.Add(new CodeInstruction(OpCodes.Ret));
+            var patched = ((IEnumerable<CodeInstruction>)AccessTools.Method(AccessTools.TypeByName("MoonGlasses.Utils.TranspilerUtils"), "PatchFaultBlocks")
+                .Invoke(null, new object[] { twoTries })).ToList();
+            Assert.Equal(5, patched.Count);
+            Assert.All(patched, instruction => Assert.Empty(instruction.blocks));
         }
     }
 }

@@ -293,6 +293,8 @@ namespace EoCPlugin
 
         public string AnubisConfigName { get; set; } = string.Empty;
 
+        public string ConstellationConfigName { get; set; } = string.Empty;
+
         public EInventoryType InventoryType { get; set; }
 
         public InheritableValue<MActionDataList> OnUseActions { get; } = new InheritableValue<MActionDataList>(new MActionDataList(), null);

@@ -101,9 +101,10 @@ namespace ModFramework
         if (outputDirectory is { Exists: false })
           configFileInfo.Directory.Create();
 
-        using var fileStream = File.Create( filePath );
+        using var memoryStream = new MemoryStream();
         var xmlSerializer = new XmlSerializer(typeof(T));
-        xmlSerializer.Serialize(fileStream, settings);
+        xmlSerializer.Serialize(memoryStream, settings);
+        File.WriteAllBytes( filePath, memoryStream.ToArray() );
       }
       catch(Exception e)
       {

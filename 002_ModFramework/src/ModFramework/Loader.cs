@@ -33,6 +33,7 @@ namespace ModFramework
       }
       catch(Exception e)
       {
+        Trace.WriteLine($"Failed to create the startup detour:\n{e}");
         Debugger.Break();
       }
     }

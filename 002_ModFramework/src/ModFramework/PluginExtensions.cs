@@ -41,7 +41,7 @@ static public class PluginExtensions
             foreach (var prop in properties)
             {
                 var value = prop.GetValue(loadedConfig);
-                if (value != null)
+                if (value != null && prop.CanWrite)
                 {
                     prop.SetValue(configData, value);
                 }

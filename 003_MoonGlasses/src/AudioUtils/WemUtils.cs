@@ -74,8 +74,8 @@ namespace AudioUtils
                     }
                     else
                     {
-                        // Skip unknown chunk
-                        reader.ReadBytes((int)chunkSize);
+                        // Skip unknown chunk (and its pad byte when its size is odd)
+                        reader.ReadBytes((int)(chunkSize + (chunkSize & 1)));
                     }
                 }
 

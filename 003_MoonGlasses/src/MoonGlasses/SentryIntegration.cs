@@ -72,7 +72,8 @@ namespace MoonGlasses
                     .OrderByDescending(File.GetCreationTime)
                     .FirstOrDefault() ?? string.Empty;
 
-                scope.AddAttachment(Path.Combine(AddonManager.ExecutableDirectory, logFileName));
+                if (logFileName != string.Empty)
+                    scope.AddAttachment(Path.Combine(AddonManager.ExecutableDirectory, logFileName));
                 scope.AddAttachment(Path.Combine(AddonManager.LogsDirectory, "harmony.log"));
                 scope.AddAttachment(Path.Combine(AddonManager.ConfigDirectory, "AddonFramework.xml"));
                 scope.AddAttachment(Path.Combine(AddonManager.ConfigDirectory, "MoonGlasses.xml"));
@@ -188,7 +189,8 @@ namespace MoonGlasses
             }
             finally
             {
-                span?.Finish();
+                if (span?.IsFinished == false)
+                    span.Finish();
             }
         }
         
@@ -251,7 +253,7 @@ namespace MoonGlasses
             }
         }
         
-        public static ITransactionTracer StartTransaction(string name, string operation)
+        public static ITransactionTracer StartTransaction(string operation, string name)
         {
             if (!SentrySdk.IsEnabled) return null;
             var transaction = SentrySdk.StartTransaction(name, operation);

@@ -14,7 +14,7 @@ namespace MoonGlasses
         
         private static System.Drawing.Bitmap DefineBitmap(byte[] bytes)
         {
-            using var stream = new MemoryStream(bytes);
+            var stream = new MemoryStream(bytes); // the bitmap reads from its stream for as long as it lives
             return new System.Drawing.Bitmap(stream);
         }
         

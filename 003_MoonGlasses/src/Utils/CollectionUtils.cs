@@ -24,7 +24,7 @@ namespace MoonGlasses.Utils
                 switch (args.Action)
                 {
                     case NotifyCollectionChangedAction.Add:
-                        target.Add(mapper(args.NewItems?[0] as S ?? throw new InvalidOperationException()));
+                        target.Insert(args.NewStartingIndex, mapper(args.NewItems?[0] as S ?? throw new InvalidOperationException()));
                         break;
                     case NotifyCollectionChangedAction.Remove:
                         target.RemoveAt(args.OldStartingIndex);

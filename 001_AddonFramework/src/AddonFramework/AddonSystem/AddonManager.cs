@@ -163,7 +163,7 @@ public static class AddonManager
         var configDir = ConfigDirectory;
         foreach (var assemblyFile in assemblies)
         {
-            if (Path.GetFileNameWithoutExtension(Path.GetDirectoryName(assemblyFile)) !=
+            if (Path.GetFileName(Path.GetDirectoryName(assemblyFile)) !=
                 Path.GetFileNameWithoutExtension(assemblyFile))
                 continue;
             Log.Debug($"Checking dll: {assemblyFile}");

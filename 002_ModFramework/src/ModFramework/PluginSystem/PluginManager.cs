@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
+using HarmonyLib;
 using LSFrameworkUI.Annotations;
 using ModFramework;
 using ModFramework.Extensions;
@@ -184,7 +185,7 @@ namespace ModFramework.PluginSystem
             foreach (string dll in dlls)
             {
                 // Ignore dlls in the plugin directory that aren't inside a folder of the same name
-                if (Path.GetFileNameWithoutExtension(Path.GetDirectoryName(dll)) !=
+                if (Path.GetFileName(Path.GetDirectoryName(dll)) !=
                     Path.GetFileNameWithoutExtension(dll))
                     continue;
 
@@ -192,7 +193,7 @@ namespace ModFramework.PluginSystem
                 try
                 {
                     Assembly asm = Assembly.LoadFrom(dll);
-                    Type type = asm.GetTypes()
+                    Type type = AccessTools.GetTypesFromAssembly(asm)
                         .FirstOrDefault(x => x != PluginType && PluginType.IsAssignableFrom(x));
 
                     if (type != null)
@@ -224,6 +225,7 @@ namespace ModFramework.PluginSystem
 
         public static void Init()
         {
+            AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolve;
             Directory.CreateDirectory(ConfigDirectory);
             Directory.CreateDirectory(PluginsDirectory);
             Directory.CreateDirectory(LogsDirectory);
@@ -232,7 +234,8 @@ namespace ModFramework.PluginSystem
             // Decides the log file location using config setting. Defaults to Logs folder if the setting is invalid.
             string harmonylogPath = settings.HarmonyLogDirectoryFilePath;
             if (String.IsNullOrWhiteSpace(harmonylogPath) || !Directory.Exists(harmonylogPath))
-                harmonylogPath = Path.Combine(LogsDirectory, "harmony.log");
+                harmonylogPath = LogsDirectory;
+            harmonylogPath = Path.Combine(harmonylogPath, "harmony.log");
 
             Environment.SetEnvironmentVariable("HARMONY_LOG_FILE", harmonylogPath);
             if (File.Exists(harmonylogPath))

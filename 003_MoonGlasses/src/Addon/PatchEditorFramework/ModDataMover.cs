@@ -105,7 +105,14 @@ namespace MoonGlasses.Patches
                         FrameworkPlugin.TemplateManager.Save();
                         continuation(payload, true);
                     });
-                }, token);
+                }, token).ContinueWith(task =>
+                {
+                    MacrosHelper.MessageService.PostErrorMessage($"Failed to move data to destination mod. Aborting move.\n{task.Exception}");
+                    payloadDispatch(payload, () =>
+                    {
+                        continuation(payload, false);
+                    });
+                }, TaskContinuationOptions.OnlyOnFaulted);
 
                 return false;
             }

@@ -27,7 +27,20 @@ namespace MoonGlasses.Patches
     public static class ReadDataOverridePatch
     {
         private static readonly Path DataOverridePath = (Path)Path.Combine(AddonManager.RootDirectory, "DataOverride.zip");
-        private static ZipArchive OverrideFile = ZipFile.OpenRead(DataOverridePath.StringPath);
+        private static ZipArchive? OverrideFile = OpenOverrideFile();
+
+        private static ZipArchive? OpenOverrideFile()
+        {
+            try
+            {
+                return ZipFile.OpenRead(DataOverridePath.StringPath);
+            }
+            catch (Exception e) when (e is IOException or InvalidDataException or UnauthorizedAccessException)
+            {
+                Addon.Log.Warn($"No data override read from {DataOverridePath.StringPath}: {e.Message}");
+                return null;
+            }
+        }
 
         [HarmonyPatch(typeof(XmlFile), nameof(XmlFile.Open), typeof(Path), typeof(FileMode), typeof(FileAccess), typeof(FileShare), typeof(FileOptions), typeof(int))]
         [HarmonyPrefix]
@@ -79,7 +92,7 @@ namespace MoonGlasses.Patches
                 !path.StartsWith((Path)dataPath)) return null;
 
             var fileName = path.StringPath.Substring(dataPath.Length).Replace("\\", "/");
-            var entry = OverrideFile.GetEntry(fileName);
+            var entry = OverrideFile?.GetEntry(fileName);
             if (entry != null) Console.WriteLine($"Debug: Resolving data override entry `{fileName}`");
 
             return entry;

@@ -16,7 +16,7 @@ namespace MoonGlasses.Utils
             var counters = ClrCounters.Value;
 
             // OS-Level Measurements (System.Diagnostics)
-            var currentProcess = Process.GetCurrentProcess();
+            using var currentProcess = Process.GetCurrentProcess();
 
             // Start the transaction
             var transaction = SentrySdk.StartTransaction(

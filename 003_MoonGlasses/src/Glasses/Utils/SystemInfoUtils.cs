@@ -13,10 +13,14 @@ public static class SystemInfoUtils
     private static List<Dictionary<string, string>> GetSystemInfo(string query)
     {
         using var searcher = new ManagementObjectSearcher(query);
-        return searcher.Get().Cast<ManagementObject>().Select(obj =>
-            obj.Properties.Cast<PropertyData>().ToDictionary(
-                prop => prop.Name,
-                prop => prop.Value?.ToString())).ToList();
+        using var results = searcher.Get();
+        return results.Cast<ManagementObject>().Select(obj =>
+        {
+            using (obj)
+                return obj.Properties.Cast<PropertyData>().ToDictionary(
+                    prop => prop.Name,
+                    prop => prop.Value?.ToString());
+        }).ToList();
     }
 
     public static Dictionary<string, string> GetCpuInfo()

@@ -30,7 +30,7 @@ namespace MoonGlasses.Native
 
                 Type[] arguments = field.DeclaringType
                     .GetGenericArguments()
-                    .Select(p => p.IsGenericType ? typeof(long) : p)
+                    .Select(p => p.IsGenericParameter ? typeof(long) : p)
                     .ToArray();
 
                 var declaringType = field.DeclaringType.ContainsGenericParameters

@@ -17,7 +17,7 @@ namespace MoonGlasses.Native
         [DllImport("GameEngine.dll", EntryPoint = "?GetEntityWorld@BaseApp@@QEAAPEAVEntityWorld@ecs@@XZ", CallingConvention = CallingConvention.Cdecl)]
         private static extern unsafe ecs.EntityWorld* ϞGetEntityWorld(Ϟ* baseApp);
 
-        [DllImport("GameEngine.dll", EntryPoint = "?GetEntityManager@Ϟ@@QEBAPEAVEntityManager@ls@@XZ", CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("GameEngine.dll", EntryPoint = "?GetEntityManager@BaseApp@@QEBAPEAVEntityManager@ls@@XZ", CallingConvention = CallingConvention.Cdecl)]
         private static unsafe extern LsEntityManager* ϞGetEntityManager(Ϟ* baseApp);
 
         static unsafe BaseApp Instance = From(ϞGetAppInstance());

@@ -89,7 +89,7 @@ public abstract class FieldAccessor
     /// <typeparam name="TField"> The field type. </typeparam>
     public FieldAccessorField<TType, TField>? AsField<TType, TField>()
     {
-        return this as FieldAccessorField<TType, TField> ?? (this is FieldAccessor<object, object> other ? (FieldAccessorField<TType, TField>)other : null);
+        return this as FieldAccessorField<TType, TField> ?? (this is FieldAccessorField<object, object> other ? (FieldAccessorField<TType, TField>)(FieldAccessor<object, object>)other : null);
     }
 
     /// <summary>
@@ -99,7 +99,7 @@ public abstract class FieldAccessor
     /// <typeparam name="TField"> The field type. </typeparam>
     public FieldAccessorStructFieldRef<TType, TField>? AsStructFieldRef<TType, TField>() where TType : struct
     {
-        return this as FieldAccessorStructFieldRef<TType, TField> ?? (this is FieldAccessor<object, object> other ? (FieldAccessorStructFieldRef<TType, TField>)other : null);
+        return this as FieldAccessorStructFieldRef<TType, TField> ?? (this is FieldAccessorField<object, object> other ? (FieldAccessorStructFieldRef<TType, TField>)(FieldAccessor<object, object>)other : null);
     }
 
     /// <summary>
@@ -108,7 +108,7 @@ public abstract class FieldAccessor
     /// <typeparam name="TField"> The field type. </typeparam>
     public FieldAccessorPointerFieldRef<object, TField>? AsPointerFieldRef<TField>() where TField : unmanaged
     {
-        return this as FieldAccessorPointerFieldRef<object, TField> ?? (this is FieldAccessor<object, object> other ? (FieldAccessorPointerFieldRef<object, TField>)other : null);
+        return this as FieldAccessorPointerFieldRef<object, TField> ?? (this is FieldAccessorField<object, object> other ? (FieldAccessorPointerFieldRef<object, TField>)(FieldAccessor<object, object>)other : null);
     }
     
     /// <summary>
@@ -118,7 +118,7 @@ public abstract class FieldAccessor
     /// <typeparam name="TField"> The field type. </typeparam>
     public FieldAccessorPointerFieldRef<TType, TField>? AsPointerFieldRef<TType, TField>() where TField : unmanaged
     {
-        return this as FieldAccessorPointerFieldRef<TType, TField> ?? (this is FieldAccessor<object, object> other ? (FieldAccessorPointerFieldRef<TType, TField>)other : null);
+        return this as FieldAccessorPointerFieldRef<TType, TField> ?? (this is FieldAccessorField<object, object> other ? (FieldAccessorPointerFieldRef<TType, TField>)(FieldAccessor<object, object>)other : null);
     }
 }
 
@@ -251,7 +251,9 @@ public class FieldAccessorField<TType, TField> : NoPointerFieldAccessor<TType, T
     /// <inheritdoc cref="FieldAccessor{TType,TField}.Set(ref TType,TField)"/>
     public override void Set(ref TType instance, TField value)
     {
-        info.SetValue(instance, value);
+        object boxed = instance!;
+        info.SetValue(boxed, value);
+        instance = (TType)boxed;
     }
 
     /// <inheritdoc cref="FieldAccessor{TType,TField}.TryGetRef(ref TType)"/>

@@ -35,7 +35,7 @@ internal static class TranspilerUtils
                 {
                     list[tryStart].blocks.RemoveAll((ExceptionBlock b) => b.blockType == ExceptionBlockType.BeginExceptionBlock);
                     list.RemoveRange(faultStart, i - faultStart + 1);
-                    i = faultStart;
+                    i = faultStart - 1;
                     inFaultBlock = false;
                 }
             }

@@ -70,7 +70,7 @@ public static class WemUtils
                 case "data":
                     return (float)chunkSize / header.AverageBytesPerSecond;
                 default:
-                    reader.ReadBytes((int)chunkSize);
+                    reader.ReadBytes((int)(chunkSize + (chunkSize & 1)));
                     break;
             }
         }

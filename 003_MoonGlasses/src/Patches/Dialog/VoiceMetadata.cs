@@ -33,21 +33,19 @@ public class VoiceMetaData
 
     public void Save(string path)
     {
-        MLSFObjectVisitor mLSFObjectVisitor = new MLSFObjectVisitor();
+        using MLSFObjectVisitor mLSFObjectVisitor = new MLSFObjectVisitor();
         mLSFObjectVisitor.SetFilePath(path);
         mLSFObjectVisitor.SetIOType(EIOType.Write);
         Visit(mLSFObjectVisitor);
         mLSFObjectVisitor.Save(path);
-        mLSFObjectVisitor.Dispose();
     }
 
     public void Load(string speakerSoundbankFile)
     {
-        MLSFObjectVisitor mLSFObjectVisitor = new MLSFObjectVisitor();
+        using MLSFObjectVisitor mLSFObjectVisitor = new MLSFObjectVisitor();
         mLSFObjectVisitor.SetIOType(EIOType.Read);
         mLSFObjectVisitor.Load(speakerSoundbankFile);
         Visit(mLSFObjectVisitor);
-        mLSFObjectVisitor.Dispose();
     }
 }
 

@@ -74,7 +74,7 @@ namespace MoonGlasses.Patches.Dialog
             object fieldObject = fieldInfo.GetValue(self);
             var textProp = AccessTools.Property(fieldObject.GetType(), "Text");
 
-            SetCustomHandleDialog setCustomHandleDialog = new SetCustomHandleDialog();
+            using SetCustomHandleDialog setCustomHandleDialog = new SetCustomHandleDialog();
             if (oldValue != null)
             {
                 setCustomHandleDialog.SetText(oldValue);
@@ -201,7 +201,7 @@ namespace MoonGlasses.Patches.Dialog
             }
 
 
-            SelectSpeakerDialog speakerDialog = new SelectSpeakerDialog(allSpeakers);
+            using SelectSpeakerDialog speakerDialog = new SelectSpeakerDialog(allSpeakers);
             if (speakerDialog.ShowDialog() != DialogResult.OK)
                 return;
             string speakerId = speakerDialog.GetSelectedSpeakerId(); // Get the selected speaker ID
@@ -216,7 +216,7 @@ namespace MoonGlasses.Patches.Dialog
             var modName = FrameworkPlugin.MModManager.GetActiveModFolder();
             LSCSharpCore.Path GameDataPath = new LSCSharpCore.Path(FrameworkClass.Instance.GameDataPath);
             string fullModPath = Path.Combine(GameDataPath.ToString(),"Mods/" + modName);
-            var speakerInfoDialog = new ConfigureSpeakerInfoDialog(fullModPath, speakerId);
+            using var speakerInfoDialog = new ConfigureSpeakerInfoDialog(fullModPath, speakerId);
             if (speakerInfoDialog.ShowDialog() != DialogResult.OK)
                 return;
 
@@ -229,7 +229,7 @@ namespace MoonGlasses.Patches.Dialog
             FileLog.Debug("GR2: " + speakerInfo.DefaultGR2Path);
             FileLog.Debug("FaceFXAnim: " + speakerInfo.DefaultFaceFXAnimPath);
 
-            var voiceDialog = new AddVoiceDialog(speakerInfo);
+            using var voiceDialog = new AddVoiceDialog(speakerInfo);
             if (voiceDialog.ShowDialog() != DialogResult.OK)
                 return;
 

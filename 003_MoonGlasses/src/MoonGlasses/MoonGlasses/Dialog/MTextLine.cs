@@ -91,7 +91,7 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
             if (!(btn.Parent.Parent is LSDialogPlugin.MTextLine textLine)) return;
 
             var handleString = textLine.StringHandle;
-            var dlg = new SetCustomHandleDialog();
+            using var dlg = new SetCustomHandleDialog();
             if (handleString != null)
             {
                 dlg.SetText(handleString);
@@ -120,7 +120,7 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
 
             var stringHandleValue = textLine.StringHandle;
 
-            if (!stringHandleValue.StartsWith("h") || stringHandleValue.Length != 37)
+            if (stringHandleValue == null || !stringHandleValue.StartsWith("h") || stringHandleValue.Length != 37)
             {
                 MessageBox.Show("Invalid handle string. Must be 37 characters long and start with 'h'.");
                 return;
@@ -132,7 +132,7 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
                 MessageBox.Show("No speakers available.");
                 return;
             }
-            var speakerSelectDlg = new SelectSpeakerDialog(speakerIdSet);
+            using var speakerSelectDlg = new SelectSpeakerDialog(speakerIdSet);
             if (speakerSelectDlg.ShowDialog() != DialogResult.OK)
                 return;
 
@@ -148,14 +148,14 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
 
             var modName = LSFrameworkPlugin.FrameworkPlugin.MModManager.GetActiveModFolder();
             var modBasePath = LSCSharpCore.Path.Combine(new LSCSharpCore.Path(EditorFramework.FrameworkClass.Instance.GameDataPath).ToString(), "Mods/" + modName);
-            var speakerInfoDlg = new ConfigureSpeakerInfoDialog(modBasePath, speakerId);
+            using var speakerInfoDlg = new ConfigureSpeakerInfoDialog(modBasePath, speakerId);
             if (speakerInfoDlg.ShowDialog() != DialogResult.OK)
                 return;
 
             var speakerInfo = speakerInfoDlg.GetSpeakerInfo();
 
             // Show files selector dialog
-            var addVoiceDlg = new AddVoiceDialog(speakerInfo);
+            using var addVoiceDlg = new AddVoiceDialog(speakerInfo);
             if (addVoiceDlg.ShowDialog() != DialogResult.OK)
                 return;
 

@@ -44,7 +44,7 @@ namespace MoonGlasses.Patches.AssetsTemplates
                 );
                 itemFlagsGroups.Add(new LabelGroup("Scripting")
                     .Label<MItem>("HasAnubis", (c) => c.AnubisConfigName != "")
-                    .Label<MItem>("HasConstellation", (c) => c.AnubisConfigName != "")
+                    .Label<MItem>("HasConstellation", (c) => c.ConstellationConfigName != "")
                 );
             itemFlags.WithGroups(itemFlagsGroups);
 

@@ -69,7 +69,7 @@ public static class LocalLocalizationServicePatches
                 }
                 
                 var taggedTexts = new List<MTaggedText>();
-                taggedTexts.AddRange(nodeText);
+                taggedTexts.AddRange(props.TaggedTexts);
                 props.SetTaggedTextsNoNotify(taggedTexts);
             }
 

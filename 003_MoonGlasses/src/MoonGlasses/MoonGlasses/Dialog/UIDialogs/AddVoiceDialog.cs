@@ -305,7 +305,7 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor.UIDialogs
                 } 
                 if(MessageBox.Show("No Voice file selected. Placeholder sound will be used.", "Warning", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
                 {
-                    this.DialogResult = DialogResult.OK;
+                    this.DialogResult = DialogResult.None; // Prevent dialog from closing
                     return;
                 }
             } else if(!System.IO.File.Exists(selectedVoiceFile))

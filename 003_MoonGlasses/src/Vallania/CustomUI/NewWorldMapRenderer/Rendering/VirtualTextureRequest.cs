@@ -113,7 +113,7 @@ internal class VirtualTextureRequest
             if (EditorFramework.IO.FileAccess.Instance.PrepareForSave(new List<Path> { _lsfPath }).ToList().Count != 1)
             {
                 _vtTask.Stage = EditorFramework.Services.EProgressStage.Error;
-                Result.Fail("WorldMapMetaData lsf could not be checked out: " + _lsfPath.StringPath);
+                Addon.Log.Error(Result.Fail("WorldMapMetaData lsf could not be checked out: " + _lsfPath.StringPath).Message);
                 return;
             }
 
@@ -220,7 +220,7 @@ internal class VirtualTextureRequest
             return Result.Propagate<MVirtualTextureResource>(createVirtualTextureGuidResult);
         }
 
-        var findPackageResult = LSImport.Base.ExceptionUtility.HandleExceptions(() => (package.FindEditableObject(typeof(MVirtualTextureResource), createVirtualTextureGuidResult.Value) as MVirtualTextureResource)!);
+        var findPackageResult = LSImport.Base.ExceptionUtility.HandleExceptions(() => (package.FindEditableObject(typeof(MVirtualTextureResource), createVirtualTextureGuidResult.Value) as MVirtualTextureResource) ?? throw new InvalidOperationException("Virtual texture resource not found: " + createVirtualTextureGuidResult.Message));
         if (!findPackageResult.Is(LSCSharpCore.Common.EResult.Ok))
         {
             return Result.Propagate<MVirtualTextureResource>(findPackageResult);
@@ -270,7 +270,7 @@ internal class VirtualTextureRequest
                             }
                             else
                             {
-                                break;
+                                return Result.Propagate<MVirtualTextureResource>(settingsResult);
                             }
                         }
                     }
@@ -311,7 +311,11 @@ internal class VirtualTextureRequest
 
             findPackageResultValue.RebuildAllTypeMaps();
 
-            DoImportWorkMain(name, false, package, module, false, resourceImporterHelper);
+            var reimportResult = DoImportWorkMain(name, true, package, module, false, resourceImporterHelper);
+            if (!reimportResult.Is(LSCSharpCore.Common.EResult.Ok))
+            {
+                return Result.Propagate<MVirtualTextureResource>(reimportResult);
+            }
         }
 
         var addToPackageResult = LSCSharpCore.Common.Result.Ok(findPackageResult.Value);

@@ -229,7 +229,7 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
         {
             var senderComboBox = (ComboBox) sender;
             var width = senderComboBox.DropDownWidth;
-            var g = senderComboBox.CreateGraphics();
+            using var g = senderComboBox.CreateGraphics();
             var font = senderComboBox.Font;
 
             var vertScrollBarWidth = (senderComboBox.Items.Count > senderComboBox.MaxDropDownItems)
