@@ -160,7 +160,6 @@ public static class AddonManager
     private static void InitAddons()
     {
         var assemblies = Directory.EnumerateFiles(AddonsDirectory, "*.dll", SearchOption.AllDirectories).ToList();
-        var configDir = ConfigDirectory;
         foreach (var assemblyFile in assemblies)
         {
             if (Path.GetFileName(Path.GetDirectoryName(assemblyFile)) !=
@@ -179,7 +178,7 @@ public static class AddonManager
                 {
                     if (Activator.CreateInstance(mainType, nonPublic: true) is not IToolkitAddon addon)
                         continue;
-                    addon.Initialize(configDir, assembly);
+                    addon.Initialize(ConfigDirectory, assembly);
                     Addons.Add(addon);
                 }
                 catch (Exception ex)
