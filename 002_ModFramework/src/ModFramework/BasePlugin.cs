@@ -39,8 +39,8 @@ public abstract class BasePlugin : IPlugin
         {
             if (File.Exists(filePath))
             {
-                var json = File.ReadAllText(filePath, Encoding.UTF8);
-                result = TomletMain.To<T>(json);
+                var toml = File.ReadAllText(filePath, Encoding.UTF8);
+                result = TomletMain.To<T>(toml);
                 return result != null;
             }
         }
@@ -57,14 +57,14 @@ public abstract class BasePlugin : IPlugin
         string filePath = ConfigFilePath;
         try
         {
-            var directory = new FileInfo(filePath);
-            if (!directory.Directory.Exists)
-                directory.Directory.Create();
+            var fileInfo = new FileInfo(filePath);
+            if (!fileInfo.Directory.Exists)
+                fileInfo.Directory.Create();
 
-            var plugin = TomletMain.TomlStringFrom<T>(settings);
-            if (!string.IsNullOrWhiteSpace(plugin))
+            var toml = TomletMain.TomlStringFrom<T>(settings);
+            if (!string.IsNullOrWhiteSpace(toml))
             {
-                File.WriteAllText(filePath, plugin, Encoding.UTF8);
+                File.WriteAllText(filePath, toml, Encoding.UTF8);
             }
         }
         catch (Exception e)

@@ -180,7 +180,6 @@ namespace ModFramework.PluginSystem
         {
             List<string> dlls = Directory.EnumerateFiles(PluginsDirectory, "*.dll", SearchOption.AllDirectories)
                 .ToList();
-            string configDir = ConfigDirectory;
 
             foreach (string dll in dlls)
             {
@@ -205,7 +204,7 @@ namespace ModFramework.PluginSystem
 
                             if (obj is IToolkitPlugin plugin)
                             {
-                                plugin.Initialize(configDir, asm);
+                                plugin.Initialize(ConfigDirectory, asm);
                                 Plugins.Add(plugin);
                             }
                         }
