@@ -11,9 +11,9 @@ public class VoiceMetaData
         visitor.EnterRegion("VoiceMetaData");
         if (visitor.IsReading)
         {
-            uint num = 0u;
-            visitor.VisitCount("VoiceSpeakerMetaData", ref num);
-            for (int i = 0; i < (int)num; i++)
+            uint count = 0u;
+            visitor.VisitCount("VoiceSpeakerMetaData", ref count);
+            for (int i = 0; i < (int)count; i++)
             {
                 VoiceSpeakerMetaData voiceSpeakerMetaData = new VoiceSpeakerMetaData();
                 voiceSpeakerMetaData.Visit(visitor);
@@ -60,9 +60,9 @@ public class VoiceSpeakerMetaData
         visitor.EnterNode("MapValue", string.Empty);
         if (visitor.IsReading)
         {
-            uint num = 0u;
-            visitor.VisitCount("VoiceTextMetaData", ref num);
-            for (int i = 0; i < (int)num; i++)
+            uint count = 0u;
+            visitor.VisitCount("VoiceTextMetaData", ref count);
+            for (int i = 0; i < (int)count; i++)
             {
                 VoiceTextMetaData voiceTextMetaData = new VoiceTextMetaData();
                 voiceTextMetaData.Visit(visitor);
