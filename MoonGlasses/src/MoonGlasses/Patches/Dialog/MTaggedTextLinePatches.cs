@@ -24,11 +24,11 @@ namespace MoonGlasses.Patches.Dialog {
             {
 
 
-                var label = text.Substring(MTextLinePatches.CustomDialogPrefix.Length);
+                var customHandle = text.Substring(MTextLinePatches.CustomDialogPrefix.Length);
 
 
 
-                __instance.m_TranslatedString().Handle = new MTranslatedStringHandle(label,1);
+                __instance.m_TranslatedString().Handle = new MTranslatedStringHandle(customHandle,1);
             }
         }
     }

@@ -126,13 +126,13 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
                 return;
             }
 
-            var speakerIdSet = GrabSpeakersInfoPatch.GetAllSpeakers();
-            if (speakerIdSet.Count == 0)
+            var allSpeakers = GrabSpeakersInfoPatch.GetAllSpeakers();
+            if (allSpeakers.Count == 0)
             {
                 MessageBox.Show("No speakers available.");
                 return;
             }
-            using var speakerSelectDlg = new SelectSpeakerDialog(speakerIdSet);
+            using var speakerSelectDlg = new SelectSpeakerDialog(allSpeakers);
             if (speakerSelectDlg.ShowDialog() != DialogResult.OK)
                 return;
 
@@ -194,8 +194,8 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
                 animPath = voiceLineInfo.SpeakerInfo.DefaultFaceFXAnimPath;
             }
 
-            var speakerShortID = $"v{speakerInfo.ShortId}_{stringHandleValue}";
-            var destVoicePath = LSCSharpCore.Path.Combine(modBasePath, $"Localization/English/Soundbanks/{speakerShortID}.wem");
+            var voiceHandle = $"v{speakerInfo.ShortId}_{stringHandleValue}";
+            var destVoicePath = LSCSharpCore.Path.Combine(modBasePath, $"Localization/English/Soundbanks/{voiceHandle}.wem");
 
             var duration = Utils.WemUtils.GetDuration(voicePath);
             if(duration == 0)
@@ -203,10 +203,10 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
                 duration = 3.323f;
             }
 
-            string? selectedValue = addVoiceDlg.GetSelectedPriority();
-            if(string.IsNullOrEmpty(selectedValue))
+            string? priority = addVoiceDlg.GetSelectedPriority();
+            if(string.IsNullOrEmpty(priority))
             {
-                selectedValue = "P1_StoryDialog"; // Default value
+                priority = "P1_StoryDialog"; // Default value
             }
 
             VoiceMetaData meta = new VoiceMetaData();
@@ -268,7 +268,7 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
                     return;
                 }
                 val.Length = duration;
-                val.Priority = selectedValue;
+                val.Priority = priority;
                 meta.Save(outSoundBankPath);
                 MessageBox.Show($"Voice for speaker: {speakerId} with handle: {stringHandleValue} updated.");
                 return;
@@ -278,8 +278,8 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor
             {
                 Codec = "VORBIS",
                 Length = duration,
-                Priority = selectedValue,
-                Source = speakerShortID
+                Priority = priority,
+                Source = voiceHandle
             };
 
             speaker.TextEntries.Add(new VoiceTextMetaData()
