@@ -56,7 +56,7 @@ namespace MoonGlasses.Patches.Dialog.DialogEditor.UIDialogs
             defaultVoiceLinePath = Path.Combine(activeModPath, "Localization", "English", "Animation", "FaceFXActors", "EDITOR_DEFAULTS", "v" + speakerGuidWithoutDashes + "_default.wem");
 
 
-            var wfdm = new WinformsDarkMode(this);
+            new WinformsDarkMode(this);
             Text = "Speaker Info - " + this.speakerId;
             Size = new Size(600, 350);
             StartPosition = FormStartPosition.CenterParent;
