@@ -19,8 +19,7 @@ namespace AudioUtils
 
             using (var reader = new AudioFileReader(path))
             {
-                float duration = (float)reader.TotalTime.TotalSeconds;
-                return duration;
+                return (float)reader.TotalTime.TotalSeconds;
             }
         }
     }

@@ -68,9 +68,7 @@ namespace AudioUtils
                     else if (chunkId == "data")
                     {
                         // Found data chunk - calculate duration
-                        uint dataSize = chunkSize;
-                        float duration = (float)dataSize / header.AverageBytesPerSecond;
-                        return duration;
+                        return (float)chunkSize / header.AverageBytesPerSecond;
                     }
                     else
                     {
