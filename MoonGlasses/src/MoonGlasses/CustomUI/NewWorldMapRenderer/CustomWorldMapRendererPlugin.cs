@@ -112,7 +112,7 @@ namespace MoonGlasses.CustomUI.NewWorldMapRenderer
 
         private void RegisterPanel()
         {
-            var viewModel = new ToolButtonViewModel
+            var toolButton = new ToolButtonViewModel
             {
                 Command = new DelegateCommand(_ => { ShowPanel(); }),
                 ToolTipText = "Minimap Renderer",
@@ -120,7 +120,7 @@ namespace MoonGlasses.CustomUI.NewWorldMapRenderer
             };
 
             MacrosHelper.GetService<ToolBarService>()
-                .AddItem(viewModel, "Tools");
+                .AddItem(toolButton, "Tools");
 
             MacrosHelper.GetService<PanelService>().
                 AddPanel(view, "Minimap Renderer", EDockState.Document);
@@ -279,22 +279,22 @@ namespace MoonGlasses.CustomUI.NewWorldMapRenderer
             {
                 string worldMapMetaFile = $"{GetMapMetadataDirectory(level)}/MiniMap.lsf";
 
-                Vector3 b1 = Vector3.Zero;
-                Vector3 b2 = Vector3.Zero;
-                Framework.TryGetLevelBound(ref b1, ref b2);
+                Vector3 min = Vector3.Zero;
+                Vector3 max = Vector3.Zero;
+                Framework.TryGetLevelBound(ref min, ref max);
 
-                var bounds = new Bound(b1, b2);
-                Vector3 d = bounds.Size;
-                Vector3 g = bounds.Center;
+                var bounds = new Bound(min, max);
+                Vector3 span = bounds.Size;
+                Vector3 center = bounds.Center;
 
                 var worldMapMetaData = new WorldMapMetaData
                 {
                     textureWidth = 4096,
                     textureHeight = 4096,
-                    worldWidth = d.X,
-                    worldHeight = d.Z,
-                    worldX = g.X,
-                    worldZ = g.Z,
+                    worldWidth = span.X,
+                    worldHeight = span.Z,
+                    worldX = center.X,
+                    worldZ = center.Z,
                     floor = 0,
                     buildingGuid = "",
                     triggerGuid = Guid.Empty,
@@ -302,9 +302,9 @@ namespace MoonGlasses.CustomUI.NewWorldMapRenderer
                 };
 
                 var lsfFiles = new List<Path> {worldMapMetaFile};
-                var strings = FileAccess.Instance.PrepareForSave(lsfFiles, true);
+                var checkedOutFiles = FileAccess.Instance.PrepareForSave(lsfFiles, true);
 
-                if (strings.ToList().Count != 1)
+                if (checkedOutFiles.ToList().Count != 1)
                 {
                     Addon.Log.Error($"WorldMapMetaData lsf could not be checked out: {worldMapMetaFile}");
                     MacrosHelper.MessageService.PostErrorMessage($"WorldMapMetaData lsf could not be checked out: {worldMapMetaFile}");
@@ -323,10 +323,10 @@ namespace MoonGlasses.CustomUI.NewWorldMapRenderer
 
             foreach (string file in LSCSharpCore.IO.Directory.EnumerateFiles(metaDirectory, "*.lsf"))
             {
-                string fileNameExt = Path.GetFileNameWithoutExtension(file);
-                if (fileNameExt == "MiniMap")
+                string fileName = Path.GetFileNameWithoutExtension(file);
+                if (fileName == "MiniMap")
                     continue;
-                if (!Guid.TryParse(fileNameExt, out Guid g))
+                if (!Guid.TryParse(fileName, out Guid g))
                     continue;
                 if (!referencedGuids.Contains(g))
                 {
