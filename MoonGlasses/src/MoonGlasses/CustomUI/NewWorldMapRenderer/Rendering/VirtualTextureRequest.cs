@@ -145,7 +145,7 @@ internal class VirtualTextureRequest
     {
         var layerConfigProvider = new LayerConfigProvider(sourceLayers);
         var versionControlWrapper = LSFrameworkUI.Importer.VersionControlWrapper.Instance;
-        var vtg = VirtualTextureImportPlugin.Instance;
+        var importPlugin = VirtualTextureImportPlugin.Instance;
         
         var compressionService = new XCompressionService();
         Func<LSVirtualTextureBuilder.ELayer, LSImport.Base.ISettingsProvider<LSVirtualTextureImport.Models.ITextureLayerSettings>> settingsProviderFactory = layer => new MinimapLayerSettingsProvider(compressionService, layer, xPatches, yPatches);
@@ -154,8 +154,8 @@ internal class VirtualTextureRequest
             from x in sourceLayers select x.Item2,
             module,
             _vtTask.GetSubtask("Virtual Texture Conversion", 0.8f, false),
-            vtg.TaskServiceInstance,
-            vtg.ProgressServiceInstance))
+            importPlugin.TaskServiceInstance,
+            importPlugin.ProgressServiceInstance))
             .Bind(x => x.Initialize());
 
         if (!intermediateLayers.Is(LSCSharpCore.Common.EResult.Ok))
@@ -168,14 +168,13 @@ internal class VirtualTextureRequest
 
         var tokenizer = LSImport.Base.Tokenizer.Instance;
         var tokenizedReferencesProvider = new TokenizedMinimapReferencesProvider(_levelName, xPatches, yPatches);
-        var getTokenizedReferences = tokenizedReferencesProvider.GetTokenizedReferences;
         Func<LSImport.Base.ISettingsProvider<LSVirtualTextureImport.Models.ITextureLayerSettings>, LSVirtualTextureBuilder.ELayer, LSImport.Base.IIntermediateSettingsDeserializer<LSVirtualTextureImport.Models.ITextureLayerSettings>> intermediateSettingsDeserializerFactory = (settingsProvider, layer) => new LSVirtualTextureImport.Models.IntermediateTextureLayerSettingsDeserializer(settingsProvider, layer);
 
         Func<LSVirtualTextureImport.Models.IStackedTextureSettings?, LSImport.Base.ISourceDataProvider<LSVirtualTextureImport.Models.IImportTextureLayerData, LSVirtualTextureImport.Models.IMutableTextureLayerSettings>> sourceDataProviderFactory =
             (stackedTextureSettings) => new LSVirtualTextureImport.Models.TextureLayerSourceDataProvider(stackedTextureSettings);
         var sharedTextureSettingsProvider = new EmptySharedTextureSettingsProvider();
 
-        var tokenizedReferences = (getTokenizedReferences(layerConfigProvider.Default, sourceLayers.Select(x => (x.SourcePath, x.Layer)).ToList(), name, module.PathProvider, tokenizer));
+        var tokenizedReferences = tokenizedReferencesProvider.GetTokenizedReferences(layerConfigProvider.Default, sourceLayers.Select(x => (x.SourcePath, x.Layer)).ToList(), name, module.PathProvider, tokenizer);
         
         var sourceDataResult = LSImport.Base.ExceptionUtility.HandleExceptions(() => sourceDataProviderFactory(sharedTextureSettingsProvider.GetSharedSettings((IStackedTextureSettings)tokenizedReferences, module).FirstOrDefault()));
         if (!sourceDataResult.Is(LSCSharpCore.Common.EResult.Ok))
@@ -185,23 +184,22 @@ internal class VirtualTextureRequest
 
         var sourceData = sourceDataResult.Value;
 
-        var plateau = ((IValidator<IIntermediateTextureLayerCollection>)intermediateTextureLayerCollectionValidator).Validate(intermediateLayers.Value);
-        if (!plateau.Is(LSCSharpCore.Common.EResult.Ok))
+        var intermediateLayersValidationResult = intermediateTextureLayerCollectionValidator.Validate(intermediateLayers.Value);
+        if (!intermediateLayersValidationResult.Is(LSCSharpCore.Common.EResult.Ok))
         {
-            return Result.Propagate<MVirtualTextureResource>(plateau);
+            return Result.Propagate<MVirtualTextureResource>(intermediateLayersValidationResult);
         }
         
-        var validationResult = ((IValidator<ITokenizedReferences>)validator).Validate(tokenizedReferences);
+        var validationResult = validator.Validate(tokenizedReferences);
         if (!validationResult.Is(LSCSharpCore.Common.EResult.Ok))
         {
             return Result.Propagate<MVirtualTextureResource>(validationResult);
         }
         
-        var tokenizedReferencesProviderMr = ((ITokenizedReferences)tokenizedReferences);
         var intermediateSettingsProvider = new IntermediateSettingsProvider<ITextureLayerSettings>(FileExtensions.SettingsExtension, IntermediateSettingsProviderExtensions.DeserializeIntermediateSettingsAsync<IntermediateTextureLayerSettings, ITextureLayerSettings>);
         Func<ICompressionService, IIntermediateSource<ELayer, IXVirtualTextureSource?>> intermediateSourceFactory = (ICompressionService compressionService) => intermediateLayers.Value.ToIntermediateSource(x => new XVirtualTextureSource(compressionService, x));
 
-        var getTokenizedReferenceValueResult = ((ITokenizedReferences)tokenizedReferences).GetReference(sourceData.Layer);
+        var getTokenizedReferenceValueResult = tokenizedReferences.GetReference(sourceData.Layer);
         if (!getTokenizedReferenceValueResult.Is(LSCSharpCore.Common.EResult.Ok))
         {
             return Result.Propagate<MVirtualTextureResource>(getTokenizedReferenceValueResult);
@@ -227,15 +225,15 @@ internal class VirtualTextureRequest
         }
 
         var findPackageResultValue = findPackageResult.Value;
-        var tokenizerMr = tokenizedReferences.Tokenizer;
-        var tokenifiedReferences = tokenizedReferencesProviderMr.LayerMap
+        var referencesTokenizer = tokenizedReferences.Tokenizer;
+        var tokenifiedReferences = tokenizedReferences.LayerMap
             .Where(x => x.Value != null)
-            .Select(x => (Path)((Path)(Path)x.Value).StringPath.Replace(tokenizerMr.Settings.Token.DataToken, xPatches > 1 || yPatches > 1 ? "" : module.PathProvider.ModsPath))
+            .Select(x => (Path)((Path)x.Value).StringPath.Replace(referencesTokenizer.Settings.Token.DataToken, xPatches > 1 || yPatches > 1 ? "" : module.PathProvider.ModsPath))
             .ToList();
 
         if (tokenifiedReferences.Count > 0)
         {
-            var layerTypes = tokenizedReferencesProviderMr.LayerMap
+            var layerTypes = tokenizedReferences.LayerMap
                 .Where(x => x.Value != null)
                 .Select(x => x.Key)
                 .ToHashSet();
@@ -254,7 +252,7 @@ internal class VirtualTextureRequest
                         var successfullyConstructedTileSet = false;
                         while (!successfullyConstructedTileSet)
                         {
-                            var intermediateDataPath = (Path)LSCSharpCore.Path.Combine(_vtTask.OutputDirectory.StringPath, tokenizedReferencesProviderMr
+                            var intermediateDataPath = (Path)LSCSharpCore.Path.Combine(_vtTask.OutputDirectory.StringPath, tokenizedReferences
                                 .GetReference(layer).Value
                                 .DataIntermediateFilePath.FilePath.GenerateForPatchIndex(patchIndex));
                             pathStringBuilder.AppendLine(intermediateDataPath.StringPath);
@@ -264,7 +262,7 @@ internal class VirtualTextureRequest
                                 .Result;
                             if (settingsResult.Is(LSCSharpCore.Common.EResult.Ok))
                             {
-                                runtimeSettings[layer] = (ITextureLayerSettings)settingsResult.Value;
+                                runtimeSettings[layer] = settingsResult.Value;
                                 texturePaths[layer] = module.PathProvider.ToCoreVirtualTexturesPath(intermediateDataPath, module, texturePartName);
                                 successfullyConstructedTileSet = true;
                             }
@@ -277,35 +275,35 @@ internal class VirtualTextureRequest
 
                     LogWrapper.Log.Information(pathStringBuilder.ToString());
 
-                    ITileSet? tileSetResourceGUIDResult = LSVirtualTextureImport.Models.VirtualTextureHelper.CreateTileSet(module.PathProvider, texturePaths, findPackageResultValue.PackageName, of: findPackageResultValue.TileSet);
-                    if (tileSetResourceGUIDResult == null)
+                    ITileSet? tileSet = LSVirtualTextureImport.Models.VirtualTextureHelper.CreateTileSet(module.PathProvider, texturePaths, findPackageResultValue.PackageName, of: findPackageResultValue.TileSet);
+                    if (tileSet == null)
                     {
                         return Result.Fail<MVirtualTextureResource>("Failed to create tile set.");
                     }
 
                     if (x == 0 && y == 0)
                     {
-                        findPackageResultValue.TileSet = tileSetResourceGUIDResult;
+                        findPackageResultValue.TileSet = tileSet;
 
                         foreach (var layer in layerTypes)
                         {
-                            var result = findPackageResultValue[layer];
-                            var array = runtimeSettings[layer].Settings.AsVirtualTextureGenericSettings();
-                            var updateGenericSettingsResult = result.UpdateGenericSettings(ref array);
+                            var textureLayer = findPackageResultValue[layer];
+                            var genericSettings = runtimeSettings[layer].Settings.AsVirtualTextureGenericSettings();
+                            var updateGenericSettingsResult = textureLayer.UpdateGenericSettings(ref genericSettings);
                             if (!updateGenericSettingsResult.Is(LSCSharpCore.Common.EResult.Ok))
                             {
                                 continue;
                             }
 
-                            runtimeSettings[layer].Settings = array.AsArray();
-                            findPackageResultValue[layer] = result;
+                            runtimeSettings[layer].Settings = genericSettings.AsArray();
+                            findPackageResultValue[layer] = textureLayer;
                         }
 
                         LSVirtualTextureImport.Models.VirtualTextureHelper.SetAll(findPackageResultValue, runtimeSettings);
                     }
 
                     LSVirtualTextureImport.Models.VirtualTextureHelper.UpdateSourceFile(findPackageResultValue, texturePaths, patchIndex);
-                    LSVirtualTextureImport.Models.VirtualTextureHelper.UpdateGts(findPackageResultValue, texturePaths, tileSetResourceGUIDResult, patchIndex);
+                    LSVirtualTextureImport.Models.VirtualTextureHelper.UpdateGts(findPackageResultValue, texturePaths, tileSet, patchIndex);
                 }
             }
 
@@ -344,15 +342,15 @@ internal class VirtualTextureRequest
 
             var getOrCreateTileSetGuidResultValue = getOrCreateTileSetGuidResult.Value;
 
-            var checkoutPaths = _vtTask.GetSubtask("Checkout", 0.05f, false);
-            checkoutPaths.Progress = 0.0f;
+            var checkoutTask = _vtTask.GetSubtask("Checkout", 0.05f, false);
+            checkoutTask.Progress = 0.0f;
             var getWriteAccessResult = versionControlWrapper.RequestWriteAccess(module, new[] { getOrCreateTileSetGuidResultValue });
             if (!getWriteAccessResult.Is(LSCSharpCore.Common.EResult.Ok))
             {
                 return LSCSharpCore.Common.Result.Propagate<Guid>(getWriteAccessResult);
             }
 
-            checkoutPaths.Progress = 1.0f;
+            checkoutTask.Progress = 1.0f;
             var importGuid = Guid.NewGuid();
             var importWorkResult = StackableTextureImportPlugin.MMain.DoImportWork(name, resourceImporterHelper, package, module, sourceLayers, _vtTask.GetSubtask("Virtual Texture Processing", 0.75f, false));
             if (!importWorkResult.Is(LSCSharpCore.Common.EResult.Ok))
@@ -411,12 +409,12 @@ internal class VirtualTextureRequest
 
     private class EmptySharedTextureSettingsProvider : ISharedTextureSettingsProvider
     {
-        public IEnumerable<(string, IStackedTextureSettings)> GetSharedSettings(IStackedTextureSettings a)
+        public IEnumerable<(string, IStackedTextureSettings)> GetSharedSettings(IStackedTextureSettings settings)
         {
             return Array.Empty<(string, IStackedTextureSettings)>();
         }
 
-        public IEnumerable<IStackedTextureSettings> GetSharedSettings(IStackedTextureSettings a, MModule? __)
+        public IEnumerable<IStackedTextureSettings> GetSharedSettings(IStackedTextureSettings settings, MModule? module)
         {
             return Array.Empty<IStackedTextureSettings>();
         }
@@ -477,15 +475,15 @@ internal class VirtualTextureRequest
 
         public ITokenizedReferences GetTokenizedReferences(MVirtualTextureLayerConfig layerConfig, IList<(Path SourcePath, ELayer Layer)> sourceMapping, string module, IPathProvider pathProvider, ITokenizer tokenizer)
         {
-            var @this = new TokenizedReferences(layerConfig);
+            var tokenizedReferences = new TokenizedReferences(layerConfig);
             foreach (var (sourcePath, layer) in sourceMapping)
             {
                 sourcePath.ThrowIfNullOrEmpty();
-                var tokenizedReference = GetTokenizedReference(IntermediateFilePathsProvider.GetIntermediateFilePaths(pathProvider, sourcePath, module, (FileExtensions)VirtualTextureFileExtensions.Instance), tokenizer);
-                @this.Set(tokenizedReference, layer);
+                var tokenizedReference = GetTokenizedReference(IntermediateFilePathsProvider.GetIntermediateFilePaths(pathProvider, sourcePath, module, VirtualTextureFileExtensions.Instance), tokenizer);
+                tokenizedReferences.Set(tokenizedReference, layer);
             }
 
-            return @this;
+            return tokenizedReferences;
         }
 
         private sealed class IntermediateFilePathsProviderImpl : IIntermediateFilePathsProvider
