@@ -111,12 +111,12 @@ internal class MapRenderRequest
 
     private static MagickImage PerformMinimapStylization(MagickImage magickImageBase, MagickImage magickImageAo)
     {
-        uint newWidth = magickImageBase.Width - 80;
-        uint newHeight = magickImageBase.Height - 80;
+        uint newWidth = magickImageBase.Width - 2 * PatchSlicer.PATCH_MARGIN;
+        uint newHeight = magickImageBase.Height - 2 * PatchSlicer.PATCH_MARGIN;
         
         MagickImage result = new MagickImage(MagickColors.Transparent, newWidth, newHeight);
-        result.Composite(magickImageBase, -40, -40, CompositeOperator.Over);
-        result.Composite(magickImageAo, -40, -40, CompositeOperator.Bumpmap);
+        result.Composite(magickImageBase, -PatchSlicer.PATCH_MARGIN, -PatchSlicer.PATCH_MARGIN, CompositeOperator.Over);
+        result.Composite(magickImageAo, -PatchSlicer.PATCH_MARGIN, -PatchSlicer.PATCH_MARGIN, CompositeOperator.Bumpmap);
 
         return result;
     }
