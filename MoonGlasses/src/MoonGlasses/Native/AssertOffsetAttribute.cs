@@ -21,7 +21,7 @@ namespace MoonGlasses.Native
 
             asmb.GetTypes()
             .SelectMany(type => type.GetFields())
-            .Where(type => Attribute.IsDefined(type, typeof(AssertOffsetAttribute)))
+            .Where(field => Attribute.IsDefined(field, typeof(AssertOffsetAttribute)))
             .Do(field => {
                 var attr = field.GetCustomAttribute<AssertOffsetAttribute>();
 

@@ -16,7 +16,7 @@ namespace MoonGlasses.Native
         private static extern unsafe void ϞSetOrtho(rf.CameraController* self, float left, float right, float bottom, float top, bool offCenter);
 
         [DllImport("RenderFramework.dll", EntryPoint = "?SetNearPlane@CameraController@rf@@QEAAXM@Z", CallingConvention = CallingConvention.Cdecl)]
-        private static extern unsafe void ϞSetNearPlane(rf.CameraController* self, float zFar);
+        private static extern unsafe void ϞSetNearPlane(rf.CameraController* self, float zNear);
         
         [DllImport("RenderFramework.dll", EntryPoint = "?GetNearPlane@CameraController@rf@@QEBAMXZ", CallingConvention = CallingConvention.Cdecl)]
         private static extern unsafe float ϞGetNearPlane(rf.CameraController* self);
