@@ -287,7 +287,7 @@ namespace MoonGlasses.Tests
         {
             using (TestSetup.Patch(typeof(StoryEditorFileExplorerPatches)))
                 Assert.IsType<FlatTabControl>(DarkModeView.One<TabControl>(new StoryEditorFileExplorer()));
-            using (TestSetup.Patch(typeof(StoyEditorTextEditorPatches)))
+            using (TestSetup.Patch(typeof(StoryEditorTextEditorPatches)))
                 Assert.IsType<FlatTabControl>(DarkModeView.One<TabControl>(new StoryEditorTextEditor()));
         }
 

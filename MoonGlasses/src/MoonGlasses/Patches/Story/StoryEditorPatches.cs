@@ -50,7 +50,7 @@ namespace MoonGlasses.Patches.Story
             return new CodeMatcher(instructions)
                 .SearchForward(ci =>
                     ci.opcode == OpCodes.Call &&
-                    ((ci.operand as MethodInfo) is MethodInfo m &&
+                    (ci.operand is MethodInfo m &&
                     m.Name == "ResumeLayout"
                 )).Advance(
                     -1
@@ -203,7 +203,7 @@ namespace MoonGlasses.Patches.Story
     
     [HarmonyPatch(typeof(StoryEditorTextEditor))]
     [HarmonyPatchCategory("PreInitPlugins_2")]
-    public static class StoyEditorTextEditorPatches
+    public static class StoryEditorTextEditorPatches
     {
         [HarmonyTranspiler]
         [HarmonyPatch("InitializeComponent")]
