@@ -11,7 +11,7 @@ namespace MoonGlasses.Patches
         [HarmonyPatch("InitializeComponent")]
         [SuppressMessage("ReSharper", "UnusedMember.Local")]
         [SuppressMessage("ReSharper", "UnusedParameter.Local")]
-        static void SetupProjectBrowserPostfix(EmoteSelection __instance)
+        static void InitializeComponentPostfix(EmoteSelection __instance)
         {
         }
     }
