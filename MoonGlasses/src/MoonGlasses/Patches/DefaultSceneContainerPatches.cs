@@ -34,13 +34,11 @@ public class DefaultSceneContainerPatches
     {
         outDefaultSceneContainer = (DefaultSceneContainer)FormatterServices.GetUninitializedObject(typeof(DefaultSceneContainer));
         typeof(DefaultSceneContainer).Constructor().Invoke(outDefaultSceneContainer, Array.Empty<object>());
-        DefaultSceneContainer container = outDefaultSceneContainer;
-        List<DefaultSceneContainer.DefaultScene> Path = new List<DefaultSceneContainer.DefaultScene>(1);
-        List<DefaultSceneContainer.DefaultScene> list = Path;
+        List<DefaultSceneContainer.DefaultScene> defaultScenes = new List<DefaultSceneContainer.DefaultScene>(1);
         DefaultSceneContainer.DefaultScene defaultScene = new DefaultSceneContainer.DefaultScene();
         defaultScene.Path = (LSCSharpCore.Path)LSCSharpCore.Path.Combine(EditorFramework.FrameworkClass.Instance.GameDataPath, "Public", "Shared", "Content", "Generated", "[PAK]_TimelineScenes", "a9e48408-0cc4-856c-88f8-756a2268b5f4.lsf");
-        list.Add(defaultScene);
-        container.DefaultScenes = Path;
+        defaultScenes.Add(defaultScene);
+        outDefaultSceneContainer.DefaultScenes = defaultScenes;
         __result = true;
         return false;
     }
