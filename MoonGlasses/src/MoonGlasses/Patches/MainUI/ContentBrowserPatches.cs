@@ -15,8 +15,8 @@ namespace MoonGlasses.Patches.MainUI {
         static void InitIcons(ContentBrowser contentBrowser) {
             var ilTreeview = MoonGlasses.Snag.Snag_ContentBrowser.ilTreeview(contentBrowser);
             ilTreeview.Images.Clear();
-            ilTreeview.Images.Add("Folder.png", (Image) ResourcesAdapter.WorldOutlinerIcons.FolderOpen);
-            ilTreeview.Images.Add("Package.png", (Image) ResourcesAdapter.Icons.Package);
+            ilTreeview.Images.Add("Folder.png", ResourcesAdapter.WorldOutlinerIcons.FolderOpen);
+            ilTreeview.Images.Add("Package.png", ResourcesAdapter.Icons.Package);
         }
     }
 }

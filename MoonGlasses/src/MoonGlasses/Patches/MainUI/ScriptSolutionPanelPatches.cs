@@ -13,10 +13,10 @@ namespace MoonGlasses.Patches.MainUI {
         static void InitializeComponentPostfix(ScriptSolutionPanel __instance) {
             var iconsList = ScriptSolutionPanel_m_ScriptSolutionIconList(__instance);
             iconsList.Images.Clear();
-            iconsList.Images.Add("Folder.png", (Image) ResourcesAdapter.WorldOutlinerIcons.FolderOpen);
-            iconsList.Images.Add("Editor_ResourceScriptCharacter.png", (Image) ResourcesAdapter.ContentBrowserIcons.ScriptCharacter);
-            iconsList.Images.Add("Editor_ResourceScriptGame.png", (Image) ResourcesAdapter.ContentBrowserIcons.ScriptGame);
-            iconsList.Images.Add("Editor_ResourceScriptItem.png", (Image) ResourcesAdapter.ContentBrowserIcons.ScriptItem);
+            iconsList.Images.Add("Folder.png", ResourcesAdapter.WorldOutlinerIcons.FolderOpen);
+            iconsList.Images.Add("Editor_ResourceScriptCharacter.png", ResourcesAdapter.ContentBrowserIcons.ScriptCharacter);
+            iconsList.Images.Add("Editor_ResourceScriptGame.png", ResourcesAdapter.ContentBrowserIcons.ScriptGame);
+            iconsList.Images.Add("Editor_ResourceScriptItem.png", ResourcesAdapter.ContentBrowserIcons.ScriptItem);
         }
     }
 }
