@@ -12,9 +12,9 @@ namespace MoonGlasses.Patches.AssetsTemplates
     {
         LabelCategory Category(string name, List<LabelGroup>? groups = null)
         {
-            var label = new LabelCategory(name, groups);
-            Categories.Add(label);
-            return label;
+            var category = new LabelCategory(name, groups);
+            Categories.Add(category);
+            return category;
         }
         public List<LabelCategory> Categories = new();
 
