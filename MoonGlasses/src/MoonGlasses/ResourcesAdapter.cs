@@ -29,7 +29,7 @@ namespace MoonGlasses
             public static System.Drawing.Bitmap MoonGlasses = DefineBitmap(Properties.Icons.MoonGlassesRound);
         }
 
-        public static class GlasseResources
+        public static class GlassesResources
         {
             private static ResourceManager res = new ResourceManager("Glasses.Properties.Resources", typeof(Glasses.Splash).Assembly);
             
