@@ -6,8 +6,8 @@ namespace MoonGlasses.Snag {
 
     public static class Snag {
 
-        public static Type GetTypeFromAssembly(string identity, string type) {
-            return Assembly.Load(identity).GetType(type);
+        public static Type GetTypeFromAssembly(string identity, string typeName) {
+            return Assembly.Load(identity).GetType(typeName);
         }
     }
 }
