@@ -583,9 +583,9 @@ public class FieldAccessorPointerFieldRef<TType, TField> : FieldAccessor<TType, 
     /// <exception cref="InvalidCastException"> Attempted to cast to a mismatch type. </exception>
     public static explicit operator FieldAccessorPointerFieldRef<TType, TField>(FieldAccessor<object, object> other)
     {
-        if (other is FieldAccessorField<object, object> fieldRef)
+        if (other is FieldAccessorField<object, object> field)
         {
-            return new FieldAccessorPointerFieldRef<TType, TField>(fieldRef.info);
+            return new FieldAccessorPointerFieldRef<TType, TField>(field.info);
         }
 
         throw new InvalidCastException();
@@ -599,9 +599,9 @@ public class FieldAccessorPointerFieldRef<TType, TField> : FieldAccessor<TType, 
     /// <exception cref="InvalidCastException"> Attempted to cast to a mismatch type. </exception>
     public static explicit operator FieldAccessorPointerFieldRef<TType, TField>(FieldAccessor<object, TField> other)
     {
-        if (other is FieldAccessorField<object, TField> fieldRef)
+        if (other is FieldAccessorField<object, TField> field)
         {
-            return new FieldAccessorPointerFieldRef<TType, TField>(fieldRef.info);
+            return new FieldAccessorPointerFieldRef<TType, TField>(field.info);
         }
 
         throw new InvalidCastException();

@@ -41,14 +41,14 @@ namespace MoonGlasses.Snag {
             => new FieldAccessorField< object, TField >(self.info);
 
         public static explicit operator FieldAccessorStructFieldRef<TType,TField>(FieldAccessor< object, object > other) {
-            if (other is FieldAccessorField<object,object> v)
-                return new FieldAccessorStructFieldRef<TType,TField>(v.info);
+            if (other is FieldAccessorField<object,object> field)
+                return new FieldAccessorStructFieldRef<TType,TField>(field.info);
             throw new InvalidCastException();
         }
 
         public static explicit operator FieldAccessorStructFieldRef<TType,TField>(FieldAccessor< object, TField > other) {
-            if (other is FieldAccessorField< object, TField > v)
-                return new FieldAccessorStructFieldRef<TType,TField>(v.info);
+            if (other is FieldAccessorField< object, TField > field)
+                return new FieldAccessorStructFieldRef<TType,TField>(field.info);
             throw new InvalidCastException();
         }
     }
