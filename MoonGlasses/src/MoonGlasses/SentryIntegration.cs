@@ -68,12 +68,12 @@ namespace MoonGlasses
             });
             SentrySdk.ConfigureScope(scope =>
             {
-                string logFileName = Directory.GetFiles(AddonManager.ExecutableDirectory, "errors*")
+                string logFilePath = Directory.GetFiles(AddonManager.ExecutableDirectory, "errors*")
                     .OrderByDescending(File.GetCreationTime)
                     .FirstOrDefault() ?? string.Empty;
 
-                if (logFileName != string.Empty)
-                    scope.AddAttachment(Path.Combine(AddonManager.ExecutableDirectory, logFileName));
+                if (logFilePath != string.Empty)
+                    scope.AddAttachment(Path.Combine(AddonManager.ExecutableDirectory, logFilePath));
                 scope.AddAttachment(Path.Combine(AddonManager.LogsDirectory, "harmony.log"));
                 scope.AddAttachment(Path.Combine(AddonManager.ConfigDirectory, "AddonFramework.xml"));
                 scope.AddAttachment(Path.Combine(AddonManager.ConfigDirectory, "MoonGlasses.xml"));
@@ -103,9 +103,9 @@ namespace MoonGlasses
                 {
                     if (alwaysCapture || config.EnhancedExceptionCapture)
                     {
-                        if (e is Exception e2)
+                        if (e is Exception exception)
                         {
-                            SentrySdk.CaptureException(e2);
+                            SentrySdk.CaptureException(exception);
                         }
                     }
                 }
@@ -194,10 +194,10 @@ namespace MoonGlasses
             }
         }
         
-        public static Task TaskWithSpan(string operation, string description, Action function, ISpan parentSpan = null) =>
+        public static Task TaskWithSpan(string operation, string description, Action action, ISpan parentSpan = null) =>
             TaskWithSpan(operation, description, () =>
             {
-                function();
+                action();
                 return 0;
             }, parentSpan);
 
