@@ -9,7 +9,7 @@ namespace MoonGlasses.Utils
 
         public static bool VisitList<T>(this MLSFObjectVisitor visitor, string entryStr, ref List<T> list, Visit<T> visit) where T : new()
         {
-            var flag = true;
+            var success = true;
             if (visitor.IsReading)
             {
                 int count = 0;
@@ -19,7 +19,7 @@ namespace MoonGlasses.Utils
                     var obj = new T();
                     using (visitor.EnterNodeDisposable(entryStr, string.Empty))
                     {
-                        flag &= visit(obj, visitor);
+                        success &= visit(obj, visitor);
                     }
 
                     list.Add(obj);
@@ -31,12 +31,12 @@ namespace MoonGlasses.Utils
                 {
                     using (visitor.EnterNodeDisposable(entryStr, string.Empty))
                     {
-                        flag &= visit(t, visitor);
+                        success &= visit(t, visitor);
                     }
                 }
             }
 
-            return flag;
+            return success;
         }
     }
 }
